@@ -1,0 +1,9 @@
+using AudienceNetwork;
+
+namespace AudienceNetwork
+{
+    /// <summary>
+    /// Internal counterpart of FBInterstitialAdBridgeCallback that takes only a uniqueId.
+    /// </summary>
+    internal delegate void FBInterstitialAdBridgeExternalCallback(int uniqueId);
+}

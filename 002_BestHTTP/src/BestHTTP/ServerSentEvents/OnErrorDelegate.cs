@@ -1,0 +1,7 @@
+namespace BestHTTP.ServerSentEvents
+{
+    /// <summary>
+    /// Called when a unrecoverable error happens
+    /// </summary>
+    public delegate void OnErrorDelegate(EventSource eventSource, string error);
+}
