@@ -29,7 +29,7 @@ public class AlertViewController : MonoBehaviour
     /// <summary>
     /// The store button is hidden so a plain alert does not offer it.
     /// </summary>
-    public void Show(string message, AlertClosed alertClosed, int sprite)
+    public void Show(string message, AlertClosed alertClosed = null, int sprite = 0)
     {
         if (optionalButton)
             optionalButton.gameObject.SetActive(false);

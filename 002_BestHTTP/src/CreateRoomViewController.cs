@@ -101,6 +101,14 @@ public class CreateRoomViewController : MonoBehaviour
     }
 
     /// <summary>
+    /// Mode buttons: 0 world domination, 1 secret objectives
+    /// </summary>
+    public void SetGameType(int gameType)
+    {
+        this.gameType = (GameType)gameType;
+    }
+
+    /// <summary>
     /// Comes back to the selection panel
     /// </summary>
     public void Previous()

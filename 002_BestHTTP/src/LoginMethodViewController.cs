@@ -42,12 +42,12 @@ public class LoginMethodViewController : MonoBehaviour {
 	}
 
 
-	private ZENVOBEXManager mg;
+	private JDSManager mg;
 
 	public void Open()
 	{
 		if (mg == null)
-			mg = new ZENVOBEXManager ();
+			mg = new JDSManager ();
 		loginMethodPanel.SetActive (true);
 	}
 	public void Close()
@@ -84,7 +84,7 @@ public class LoginMethodViewController : MonoBehaviour {
 	public void SendResetPassEmail()
 	{
 		if (mg == null)
-			mg = new ZENVOBEXManager ();
+			mg = new JDSManager ();
 		mg.resetPassword (resetPasswordInput.text);
 	}
 
@@ -92,7 +92,7 @@ public class LoginMethodViewController : MonoBehaviour {
 	public void LoginWithEmail()
 	{
 		if (mg == null)
-			mg = new ZENVOBEXManager ();
+			mg = new JDSManager ();
 		mg.Login (mailInput.text, passInput.text);
 		mmvc.spinner.SetActive (true);
 	}
@@ -225,7 +225,7 @@ public class LoginMethodViewController : MonoBehaviour {
 	public void checkLocked (com.shephertz.app42.paas.sdk.csharp.user.User user)
 	{
 		if (mg == null)
-			mg = new ZENVOBEXManager ();
+			mg = new JDSManager ();
 		mg.GetRolesAndExpirationDate (user.GetUserName (), SetUserPrefsAndContinue);
 		
 	}
@@ -243,7 +243,7 @@ public class LoginMethodViewController : MonoBehaviour {
 	private void SetUserPrefsAndContinue (com.shephertz.app42.paas.sdk.csharp.user.User user, DateTime serverExpirationDate, string message)
 	{
 		if (mg == null)
-			mg = new ZENVOBEXManager ();
+			mg = new JDSManager ();
 		
 		if (user == null) { 
 			

@@ -172,7 +172,7 @@ public class MainMenuViewController : MonoBehaviour, IFocusable
 			{
 				spinner.SetActive(true);
 				
-				ZENVOBEXManager gm = new ZENVOBEXManager();
+				JDSManager gm = new JDSManager();
 				gm.GetUser(PlayerPrefs.GetString("PlayerID"), new System.Action<User>(GetUserCallback));
 			}
 		}
@@ -408,7 +408,7 @@ public class MainMenuViewController : MonoBehaviour, IFocusable
 		if(PlayerPrefs.HasKey("PlayerID"))
 		{
 			Debug.Log("Deleting premium for user " + PlayerPrefs.GetString("PlayerID"));
-			ZENVOBEXManager gm = new ZENVOBEXManager();
+			JDSManager gm = new JDSManager();
 			gm.DeletePremium(PlayerPrefs.GetString("PlayerID"), new System.Action<string>(DeletePremiumCallback));
 		}
 		else

@@ -60,6 +60,12 @@ public class OfflineGameOptionsViewController : MonoBehaviour {
 	{
 		humans--;
 	}
+
+	// Mode buttons: secret objectives (1) need four seats, world domination (0) two.
+	public void SetGameType(int gameType)
+	{
+		minPlayerQty = (GameType)gameType == GameType.OBJECTIVE_GAME_TYPE ? 4 : 2;
+	}
 	
 	public void Back()
 	{

@@ -47,7 +47,7 @@ public class ReinforceAndDeleteCards : PlayerAction {
             else if (cards[0].CardType == CardType.BALOON) {
                 a.setAchievement(9, actionOrigin);
             }
-            else if (cards[0].CardType == CardType.AIRPLANE) {
+            else if (cards[0].CardType == CardType.CANNON) {
                 a.setAchievement(8, actionOrigin);
             }
             else {
@@ -77,7 +77,7 @@ public class ReinforceAndDeleteCards : PlayerAction {
 		base.Execute();	
 		// Refreshes the interface only when a local player is active, since only that player has a
 		// tool.
-		if(Game.Instance.GetActivePlayer().playerType == PlayerType.LOCAL){
+		if(Game.Instance.GetActivePlayer().playerType == PlayerType.HUMAN_PLAYER_TYPE){
 			LocalPlayerTool tool = GameViewController.Instance.playerTool;
 			if(tool != null){
 				tool.UpdateUserInterface();

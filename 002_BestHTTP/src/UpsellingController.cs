@@ -59,7 +59,7 @@ public class UpsellingController : MonoBehaviour {
     alertTitle.text = Localization.Instance.Localize("PurchaseErrorTitle");
     // An item the user already owns gets its own message. Every other failure reason shares the
     // generic error text.
-    if (failEvent.Reason == Unibill.PurchaseFailureReason.ErrItemAlreadyOwned)
+    if (failEvent.Reason == Unibill.PurchaseFailureReason.ItemAlreadyOwned)
       alertContent.text = Localization.Instance.Localize("PurchaseErrorAlreadyOwned");
     else
       alertContent.text = Localization.Instance.Localize("PurchaseError");

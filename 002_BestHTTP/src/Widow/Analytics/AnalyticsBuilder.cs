@@ -23,7 +23,7 @@ namespace Widow.Analytics {
 		/// <summary>
 		/// Stops at the first missing key, so only that one is logged.
 		/// </summary>
-		public bool assert(DataType[] typesToAssert)	{
+		public bool assert(params DataType[] typesToAssert)	{
 			foreach (DataType d in typesToAssert)	{
 				if (!this.data.ContainsKey(d))	{
 					Debug.LogError("Analytics Assertion failed for " + d);
