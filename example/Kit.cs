@@ -17,7 +17,6 @@ namespace Example
 	public static class Kit
 	{
 		static readonly List<Component> built = new List<Component>();
-		static readonly HashSet<KeyValuePair<Component, string>> leave = new HashSet<KeyValuePair<Component, string>>();
 		static GameObject prefabs;
 		static readonly Dictionary<GameObject, GameObject> covers = new Dictionary<GameObject, GameObject>();
 
@@ -38,14 +37,12 @@ namespace Example
 		public static void Build(Action builder)
 		{
 			built.Clear();
-			leave.Clear();
 			covers.Clear();
 			prefabs = null;
 			New<UnityEngine.EventSystems.EventSystem>("EventSystem");
 			builder();
 			Fill();
 			built.Clear();
-			leave.Clear();
 			prefabs = null;
 		}
 
@@ -69,15 +66,6 @@ namespace Example
 			Component c = go.AddComponent(type);
 			built.Add(c);
 			return c;
-		}
-
-		/// <summary>Adds the component of that name when the build holds such a type (a stand-in that may be absent).</summary>
-		public static Component AddIfExists(GameObject go, string typeName)
-		{
-			Type t = Commands.FindType(typeName);
-			if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
-				return null;
-			return Add(go, t);
 		}
 
 		/// <summary>A new object holding T.</summary>
@@ -120,12 +108,6 @@ namespace Example
 			if (covers.TryGetValue(go, out cover) && !IsNull(cover) && cover.activeInHierarchy)
 				return cover;
 			return null;
-		}
-
-		/// <summary>Keeps a field empty, as the scene leaves it.</summary>
-		public static void Leave(Component c, string field)
-		{
-			leave.Add(new KeyValuePair<Component, string>(c, field));
 		}
 
 		public static bool IsGameType(Type t)
@@ -210,8 +192,6 @@ namespace Example
 				foreach (FieldInfo f in SerializedFields(c.GetType()))
 				{
 					if (runtimeFields.Contains(f.DeclaringType.Name + "." + f.Name) || runtimeFields.Contains(c.GetType().Name + "." + f.Name))
-						continue;
-					if (leave.Contains(new KeyValuePair<Component, string>(c, f.Name)))
 						continue;
 					Type ft = f.FieldType;
 					object value = f.GetValue(c);

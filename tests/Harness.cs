@@ -58,6 +58,9 @@ namespace Tests
 				}
 				finally
 				{
+					// A process exit closes the game's connection; in-process it has to be closed here.
+					try { Online.Disconnect(); }
+					catch (Exception) { }
 					output.Flush();
 					Console.SetOut(oldOut);
 					Console.SetError(oldErr);

@@ -298,7 +298,7 @@ public class Game : MonoBehaviour {
 		ArrayList playersData = gameHt["Players"] as ArrayList;
 		if (players.Count == 0) {
 			for (int i = 0; i < playersData.Count; i++) {
-				GameObject playerObject = new GameObject ("Player " + i);
+				GameObject playerObject = new GameObject ("Player " + (playersData[i] as Hashtable)["playerId"]);
 				players.Add (playerObject.AddComponent<Player> ());
 			}
 		}

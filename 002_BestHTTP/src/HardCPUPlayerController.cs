@@ -185,6 +185,7 @@ public class HardCPUPlayerController : CPUPlayerController {
 
 	// Queues the action and, online, sends it, as the base does.
 	private void Queue(PlayerAction action){
+		Debug.Log("CPU " + player.playerName + ": " + MiniJsonExtensions.toJson(action.SaveState()));
 		player.AddActionToQueue(action);
 
 		if(gameViewController.OnlineGame){

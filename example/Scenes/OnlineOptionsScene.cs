@@ -69,6 +69,8 @@ namespace Example
 				seat.open = Kit.Obj("Open", seat.gameObject);
 				seat.available = Kit.Obj("Available", seat.gameObject);
 				seat.textBackground = Kit.Obj("TextBackground", seat.gameObject);
+				seat.localPlayerImg = Kit.New<Image>("LocalPlayerImg", seat.gameObject).gameObject;
+				seat.localPlayerImg.SetActive(false);
 				room.participants[i] = seat;
 			}
 			return room;

@@ -24,6 +24,7 @@ namespace BestHTTP.WebSocket
 		readonly ClientWebSocket socket = new ClientWebSocket();
 		readonly object sendLock = new object();
 		Task sending = Task.CompletedTask;
+		volatile bool closeRequested;
 
 		public WebSocket(Uri uri)
 		{
@@ -53,13 +54,17 @@ namespace BestHTTP.WebSocket
 			}
 		}
 
+		/// <summary>
+		/// A socket still connecting closes as soon as it opens.
+		/// </summary>
 		public void Close()
 		{
+			closeRequested = true;
 			if (socket.State != WebSocketState.Open)
 				return;
 			lock (sendLock)
 			{
-				sending = sending.ContinueWith(_ => socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "Bye!", CancellationToken.None)).Unwrap();
+				sending = sending.ContinueWith(_ => socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None)).Unwrap();
 			}
 		}
 
@@ -74,7 +79,10 @@ namespace BestHTTP.WebSocket
 				Fail(ex);
 				return;
 			}
-			Host.Post(() => { if (OnOpen != null) OnOpen(this); });
+			if (closeRequested)
+				Close();
+			else
+				Host.Post(() => { if (OnOpen != null) OnOpen(this); });
 
 			byte[] buffer = new byte[8192];
 			MemoryStream message = new MemoryStream();

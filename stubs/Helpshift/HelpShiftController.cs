@@ -11,7 +11,6 @@ public class HelpShiftController : MonoBehaviour
 
 	public void onShowFAQsClick()
 	{
-		Debug.Log("HelpShift FAQ: " + faqUrl);
 		Application.OpenURL(faqUrl);
 	}
 }

@@ -114,13 +114,9 @@ namespace UnityEngine
 	/// <summary>A part of a texture to show.</summary>
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-
-		public Rect rect { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+			return new Sprite { name = texture != null ? texture.name : "" };
 		}
 	}
 

@@ -13,9 +13,9 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_EnabledState;
 		[NonSerialized] internal bool m_Started;
 
-		public GameObject gameObject { get { return m_GameObject; } }
+		public GameObject gameObject { get { CheckAlive(); return m_GameObject; } }
 
-		public Transform transform { get { return m_GameObject.transform; } }
+		public Transform transform { get { CheckAlive(); return m_GameObject.m_Transform; } }
 
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
@@ -35,9 +35,10 @@ namespace UnityEngine
 
 		public bool enabled
 		{
-			get { return m_Enabled; }
+			get { CheckAlive(); return m_Enabled; }
 			set
 			{
+				CheckAlive();
 				if (m_Enabled == value) return;
 				m_Enabled = value;
 				Engine.Refresh(this);

@@ -48,13 +48,13 @@ namespace UnityEngine
 		{
 			Behaviour b = c as Behaviour;
 			if ((object)b == null || b.m_Held || b.m_Destroyed) return;
-			if (!b.m_Awoken && b.gameObject.activeInHierarchy)
+			if (!b.m_Awoken && b.m_GameObject.ActiveInHierarchy)
 			{
 				b.m_Awoken = true;
 				Message(b, "Awake");
 				if (b.m_Destroyed) return;
 			}
-			bool active = b.gameObject.activeInHierarchy;
+			bool active = b.m_GameObject.ActiveInHierarchy;
 			bool want = active && b.m_Enabled && b.m_Awoken;
 			if (want && !b.m_EnabledState)
 			{
@@ -88,7 +88,7 @@ namespace UnityEngine
 		{
 			list.Add(go);
 			foreach (Transform child in go.m_Transform.m_Children.ToArray())
-				AddTree(child.gameObject, list);
+				AddTree(child.m_GameObject, list);
 		}
 
 		internal static void SetParent(Transform t, Transform parent)
@@ -96,17 +96,17 @@ namespace UnityEngine
 			if ((object)t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
 			t.m_Parent = parent;
 			if ((object)parent != null) parent.m_Children.Add(t);
-			RefreshTree(t.gameObject);
+			RefreshTree(t.m_GameObject);
 		}
 
 		internal static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
-			if ((object)go == null && target is Component) go = ((Component)target).gameObject;
+			if ((object)go == null && target is Component) go = ((Component)target).m_GameObject;
 			if ((object)go == null) return;
 			Transform root = go.m_Transform;
 			while ((object)root.m_Parent != null) root = root.m_Parent;
-			root.gameObject.m_KeepOnLoad = true;
+			root.m_GameObject.m_KeepOnLoad = true;
 		}
 
 		internal static void Destroy(Object obj)
@@ -142,10 +142,10 @@ namespace UnityEngine
 			else if (obj is Component)
 			{
 				Component c = (Component)obj;
-				if (c is Transform) { Debug.LogError("Can't destroy Transform component of '" + c.gameObject.name + "'."); return; }
+				if (c is Transform) { Debug.LogError("Can't destroy Transform component of '" + c.m_GameObject.name + "'."); return; }
 				DisableForDestroy(c);
 				if (c.m_Awoken) Message(c, "OnDestroy");
-				c.gameObject.m_Components.Remove(c);
+				c.m_GameObject.m_Components.Remove(c);
 				Forget(c);
 			}
 			else
@@ -174,7 +174,7 @@ namespace UnityEngine
 		internal static Object FindObjectOfType(Type type)
 		{
 			foreach (Component c in components)
-				if (!c.m_Destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) return c;
+				if (!c.m_Destroyed && type.IsInstanceOfType(c) && c.m_GameObject.ActiveInHierarchy) return c;
 			return null;
 		}
 
@@ -183,7 +183,7 @@ namespace UnityEngine
 			List<Component> found = new List<Component>();
 			foreach (GameObject g in Tree(go))
 			{
-				if (!includeInactive && !g.activeInHierarchy) continue;
+				if (!includeInactive && !g.ActiveInHierarchy) continue;
 				foreach (Component c in g.m_Components)
 					if (!c.m_Destroyed && type.IsInstanceOfType(c))
 					{
@@ -204,13 +204,13 @@ namespace UnityEngine
 					if (g.m_Destroyed || (object)g.m_Transform.m_Parent != null || g.name != parts[0]) continue;
 					Transform t = g.m_Transform;
 					for (int i = 1; i < parts.Length && (object)t != null; i++)
-						t = t.m_Children.Find(x => x.gameObject.name == parts[i]);
-					if ((object)t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+						t = t.m_Children.Find(x => x.m_GameObject.name == parts[i]);
+					if ((object)t != null && t.m_GameObject.ActiveInHierarchy) return t.m_GameObject;
 				}
 				return null;
 			}
 			foreach (GameObject g in objects)
-				if (!g.m_Destroyed && g.name == name && g.activeInHierarchy) return g;
+				if (!g.m_Destroyed && g.name == name && g.ActiveInHierarchy) return g;
 			return null;
 		}
 
@@ -256,7 +256,7 @@ namespace UnityEngine
 		internal static void SendMessage(GameObject go, string name, object value)
 		{
 			bool any = false;
-			if (!go.activeInHierarchy) return;
+			if (!go.ActiveInHierarchy) return;
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				MonoBehaviour b = c as MonoBehaviour;
@@ -277,7 +277,7 @@ namespace UnityEngine
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
-			if (!owner.gameObject.activeInHierarchy)
+			if (!owner.m_GameObject.ActiveInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
@@ -341,7 +341,7 @@ namespace UnityEngine
 			if (original is Component)
 			{
 				Cloner cloner = new Cloner();
-				cloner.CloneTree(((Component)original).gameObject);
+				cloner.CloneTree(((Component)original).m_GameObject);
 				return (Object)cloner.map[original];
 			}
 			Object copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
@@ -384,7 +384,7 @@ namespace UnityEngine
 					pairs.Add(new KeyValuePair<Component, Component>(c, copy));
 				}
 				foreach (Transform child in source.m_Transform.m_Children)
-					CloneObject(child.gameObject, go.m_Transform);
+					CloneObject(child.m_GameObject, go.m_Transform);
 				return go;
 			}
 
@@ -480,7 +480,7 @@ namespace UnityEngine
 			foreach (Component c in released) Refresh(c);
 			if (sendLevelWasLoaded)
 				foreach (Component c in components.ToArray())
-					if (c is MonoBehaviour && !c.m_Destroyed && c.gameObject.activeInHierarchy) Message(c, "OnLevelWasLoaded", index);
+					if (c is MonoBehaviour && !c.m_Destroyed && c.m_GameObject.ActiveInHierarchy) Message(c, "OnLevelWasLoaded", index);
 			FlushDestroyQueue();
 		}
 

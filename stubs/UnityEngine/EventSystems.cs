@@ -13,9 +13,7 @@ namespace UnityEngine.EventSystems
 		static EventSystem s_Current;
 		[System.NonSerialized] GameObject m_Selected;
 
-		public static EventSystem current { get { return s_Current; } set { s_Current = value; } }
-
-		public GameObject currentSelectedGameObject { get { return m_Selected; } }
+		public static EventSystem current { get { return s_Current; } }
 
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_Selected = selected; }
 
@@ -63,7 +61,7 @@ namespace UnityEngine.EventSystems
 
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
-			if (!target || !target.activeInHierarchy) return false;
+			if (!target || !target.ActiveInHierarchy) return false;
 			List<T> handlers = new List<T>();
 			foreach (Component c in target.m_Components)
 				if (c is T && !c.m_Destroyed && (!(c is Behaviour) || c.m_EnabledState)) handlers.Add((T)(object)c);

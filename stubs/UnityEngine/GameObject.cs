@@ -27,24 +27,34 @@ namespace UnityEngine
 				Engine.Refresh(Engine.CreateComponent(this, t));
 		}
 
-		public Transform transform { get { return m_Transform; } }
+		public Transform transform { get { CheckAlive(); return m_Transform; } }
 
 		public GameObject gameObject { get { return this; } }
 
-		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool activeSelf { get { CheckAlive(); return m_ActiveSelf; } }
 
 		public bool activeInHierarchy
 		{
 			get
 			{
+				CheckAlive();
+				return ActiveInHierarchy;
+			}
+		}
+
+		internal bool ActiveInHierarchy
+		{
+			get
+			{
 				for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-					if (!t.gameObject.m_ActiveSelf) return false;
+					if (!t.m_GameObject.m_ActiveSelf) return false;
 				return true;
 			}
 		}
 
 		public void SetActive(bool value)
 		{
+			CheckAlive();
 			if (m_ActiveSelf == value) return;
 			m_ActiveSelf = value;
 			Engine.RefreshTree(this);
@@ -52,6 +62,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
+			CheckAlive();
 			Component c = Engine.CreateComponent(this, componentType);
 			Engine.Refresh(c);
 			return c;
@@ -61,6 +72,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
+			CheckAlive();
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
@@ -68,20 +80,21 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-		public T GetComponentInChildren<T>() { return (T)(object)Engine.ComponentsInChildren(this, typeof(T), false, true).Find(c => true); }
+		public T GetComponentInChildren<T>() { CheckAlive(); return (T)(object)Engine.ComponentsInChildren(this, typeof(T), false, true).Find(c => true); }
 
 		public T[] GetComponentsInChildren<T>()
 		{
+			CheckAlive();
 			return Engine.ComponentsInChildren(this, typeof(T), false, false).ConvertAll(c => (T)(object)c).ToArray();
 		}
 
-		public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null); }
+		public void SendMessage(string methodName) { CheckAlive(); Engine.SendMessage(this, methodName, null); }
 
 		public static GameObject Find(string name) { return Engine.FindGameObject(name); }
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
-			return Engine.objects.FindAll(g => !g.m_Destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
+			return Engine.objects.FindAll(g => !g.m_Destroyed && g.tag == tag && g.ActiveInHierarchy).ToArray();
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace UnityEngine
 		/// <summary>Sends "OnMouseDown", "OnMouseUp" or "OnMouseUpAsButton" to the GameObject's behaviours.</summary>
 		public static void SendMouse(GameObject go, string message)
 		{
-			if (!go || !go.activeInHierarchy) return;
+			if (!go || !go.ActiveInHierarchy) return;
 			foreach (Component c in go.m_Components.ToArray())
 				if (c is MonoBehaviour && c.m_EnabledState && !c.m_Destroyed) Engine.Message(c, message);
 		}

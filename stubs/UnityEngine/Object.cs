@@ -4,6 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	/// <summary>Thrown when a destroyed object is used.</summary>
+	internal sealed class MissingReferenceException : Exception
+	{
+		internal MissingReferenceException(string message) : base(message) { }
+	}
+
 	/// <summary>Base of every engine object: a name, fake-null once destroyed, Destroy/Instantiate/Find.</summary>
 	public class Object
 	{
@@ -13,13 +19,20 @@ namespace UnityEngine
 
 		public string name
 		{
-			get { return this is Component ? ((Component)this).gameObject.name : m_Name; }
-			set { if (this is Component) ((Component)this).gameObject.name = value; else m_Name = value; }
+			get { return this is Component ? ((Component)this).m_GameObject.name : m_Name; }
+			set { if (this is Component) ((Component)this).m_GameObject.name = value; else m_Name = value; }
 		}
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		internal static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
+
+		/// <summary>As in the engine, using a destroyed object's engine members throws.</summary>
+		internal void CheckAlive()
+		{
+			if (m_Destroyed)
+				throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+		}
 
 		public static bool operator ==(Object x, Object y)
 		{

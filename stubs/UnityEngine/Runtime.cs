@@ -13,7 +13,7 @@ namespace UnityEngine
 
 		public static float timeScale { get; set; } = 1f;
 
-		public static float time { get; internal set; }
+		internal static float time;
 
 		internal static float unscaledDeltaTime;
 		internal static float realtimeSinceStartup;

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		public Transform parent
 		{
-			get { return m_Parent; }
+			get { CheckAlive(); return m_Parent; }
 			set { SetParent(value); }
 		}
 
@@ -24,35 +24,39 @@ namespace UnityEngine
 
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
+			CheckAlive();
 			Vector3 world = position;
 			Engine.SetParent(this, parent);
 			if (worldPositionStays) position = world;
 		}
 
-		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Vector3 localPosition { get { CheckAlive(); return m_LocalPosition; } set { CheckAlive(); m_LocalPosition = value; } }
 
 		public Vector3 position
 		{
-			get { return (object)m_Parent == null ? m_LocalPosition : m_Parent.position + m_LocalPosition; }
-			set { m_LocalPosition = (object)m_Parent == null ? value : value - m_Parent.position; }
+			get { CheckAlive(); return (object)m_Parent == null ? m_LocalPosition : m_Parent.position + m_LocalPosition; }
+			set { CheckAlive(); m_LocalPosition = (object)m_Parent == null ? value : value - m_Parent.position; }
 		}
 
-		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+		public Vector3 localScale { get { CheckAlive(); return m_LocalScale; } set { CheckAlive(); m_LocalScale = value; } }
 
-		public Quaternion rotation { get { return m_Rotation; } set { m_Rotation = value; } }
+		public Quaternion rotation { get { CheckAlive(); return m_Rotation; } set { CheckAlive(); m_Rotation = value; } }
 
-		public Vector3 eulerAngles { get { return m_Rotation.eulerAngles; } set { m_Rotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { CheckAlive(); return m_Rotation.eulerAngles; } set { CheckAlive(); m_Rotation = Quaternion.Euler(value); } }
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { eulerAngles = eulerAngles + new Vector3(xAngle, yAngle, zAngle); }
 
 		public void SetAsFirstSibling()
 		{
+			CheckAlive();
 			if ((object)m_Parent == null) return;
 			m_Parent.m_Children.Remove(this);
 			m_Parent.m_Children.Insert(0, this);
 		}
 
-		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
+		public Transform GetChild(int index) { CheckAlive(); return m_Children[index]; }
+
+		public IEnumerator GetEnumerator() { CheckAlive(); return new List<Transform>(m_Children).GetEnumerator(); }
 	}
 
 	/// <summary>A transform with stored UI layout values; every GameObject has one.</summary>

@@ -55,25 +55,10 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A toggle: isOn, changed by a click; onValueChanged on each change.</summary>
+	/// <summary>A toggle: isOn, changed by a click.</summary>
 	public class Toggle : Selectable, IPointerClickHandler
 	{
-		/// <summary>The event of a change.</summary>
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		bool m_IsOn;
-
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set
-			{
-				if (m_IsOn == value) return;
-				m_IsOn = value;
-				onValueChanged.Invoke(value);
-			}
-		}
+		public bool isOn;
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
@@ -114,25 +99,15 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A slider: value between 0 and 1; onValueChanged on each change.</summary>
+	/// <summary>A slider: value between 0 and 1.</summary>
 	public class Slider : Selectable
 	{
-		/// <summary>The event of a change.</summary>
-		public class SliderEvent : UnityEvent<float> { }
-
-		public SliderEvent onValueChanged = new SliderEvent();
 		float m_Value;
 
 		public float value
 		{
 			get { return m_Value; }
-			set
-			{
-				value = Mathf.Clamp01(value);
-				if (m_Value == value) return;
-				m_Value = value;
-				onValueChanged.Invoke(value);
-			}
+			set { m_Value = Mathf.Clamp01(value); }
 		}
 	}
 

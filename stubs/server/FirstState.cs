@@ -67,6 +67,10 @@ namespace StandInServer
 			}
 			game.GiveOutNationsToPlayers();
 			game.CreateCards();
+			// An online client starts no turn itself (GameViewController.InitOnline only reads this
+			// state), so the first seat's turn has begun here as Player.StartTurn begins round 0.
+			game.Players[0].PlayerPhase = PlayerPhase.REINFORCEMENTS;
+			game.Players[0].Reinforcements = game.map.initialReinforcementCount;
 
 			Hashtable state = new Hashtable();
 			game.SaveState(state);

@@ -1,0 +1,234 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Issues 3 and 13: the store, analytics and ad flows and the outside-SDK stand-ins, tried through the
+	/// program's commands; plus the JSON value mapping the save file and server messages rely on.
+	/// </summary>
+	public class StoreAndSdkTests
+	{
+		/// <summary>
+		/// From another thread, keeps asking the running program (on its main thread) whether condition
+		/// holds, and then runs action there once: how a test's own call reaches the program mid-run.
+		/// </summary>
+		static void OnMainThreadWhen(Func<bool> condition, Action action)
+		{
+			object gate = new object();
+			bool done = false;
+			Thread poster = new Thread(() => {
+				for (int i = 0; i < 600; i++)
+				{
+					lock (gate)
+						if (done)
+							return;
+					Host.Post(() => {
+						lock (gate)
+						{
+							if (done || !condition())
+								return;
+							done = true;
+						}
+						action();
+					});
+					Thread.Sleep(20);
+				}
+			});
+			poster.IsBackground = true;
+			poster.Start();
+		}
+
+		static bool PurchaseAnswered()
+		{
+			foreach (Component c in Host.Components(typeof(UpsellingController)))
+				if (((UpsellingController)c).alertPopup.activeSelf)
+					return true;
+			return false;
+		}
+
+		[Fact]
+		public void MenuPremiumPurchaseEndsInTheErrorPanelWithoutPremium()
+		{
+			using (Harness h = new Harness())
+			{
+				string o = h.Run("Menu",
+					"click MainMenuUpsellingController.ShowUpselling",
+					"click MainMenuUpsellingController.purchase premium",
+					"show LoginMethodViewController",
+					"show MainMenuViewController");
+				Assert.Contains("Unibiller.initiatePurchase " + StoreController.PREMIUM_ID + ": unpaid", o);
+				string login = Harness.After(o, "show LoginMethodViewController");
+				Assert.Equal("active=True", Harness.Field(login, "errorPanel"));
+				Assert.StartsWith("text=\"PurchaseErrorTitle\"", Harness.Field(login, "errorPanelTitle"));
+				Assert.StartsWith("text=\"PurchaseError\"", Harness.Field(login, "errorText"));
+				string menu = Harness.After(o, "show MainMenuViewController");
+				Assert.Equal("active=True", Harness.Field(menu, "PremiumButton"));
+				Assert.Equal("active=False", Harness.Field(menu, "PremiumLogo"));
+
+				string again = h.Run("GameOptions", "click OptionsPlayerCell#3.ChangeType");
+				Assert.Contains("is covered by 'Restriction3' (active)", again);
+			}
+		}
+
+		[Fact]
+		public void GameOptionsUpsellPurchaseShowsThePurchaseError()
+		{
+			string o = Harness.RunOnce("GameOptions",
+				"click UpsellingController.ShowUpselling",
+				"click UpsellingController.purchase premium",
+				"show UpsellingController");
+			string shown = Harness.After(o, "show UpsellingController");
+			Assert.Equal("active=False", Harness.Field(shown, "upselling"));
+			Assert.Equal("active=True", Harness.Field(shown, "alertPopup"));
+			Assert.StartsWith("text=\"PurchaseErrorTitle\"", Harness.Field(shown, "alertTitle"));
+			Assert.StartsWith("text=\"PurchaseError\"", Harness.Field(shown, "alertContent"));
+		}
+
+		[Fact]
+		public void RestorePurchasesRestoresNothing()
+		{
+			string o = Harness.RunOnce("Menu", "click MainMenuViewController.RestorePurchases", "show MainMenuViewController");
+			Assert.Contains("BILLY RESTORED TRANSACTIONS True", o);
+			string menu = Harness.After(o, "show MainMenuViewController");
+			Assert.Equal("active=True", Harness.Field(menu, "PremiumButton"));
+			Assert.Equal("active=True", Harness.Field(menu, "restorePurchasesButton"));
+			Assert.Equal("active=False", Harness.Field(menu, "PremiumLogo"));
+		}
+
+		[Fact]
+		public void APurchaseCompletedByTheTestGivesPremiumOpensTheSeatsAndShowsInTheMenu()
+		{
+			using (Harness h = new Harness())
+			{
+				OnMainThreadWhen(PurchaseAnswered, () => Unibiller.CompletePurchaseForTest(StoreController.PREMIUM_ID));
+				string o = h.Run("GameOptions",
+					"click UpsellingController.ShowUpselling",
+					"click UpsellingController.purchase premium",
+					"wait 1",
+					"show UpsellingController",
+					"click OptionsPlayerCell#3.ChangeType");
+				string upsell = Harness.After(o, "show UpsellingController");
+				Assert.StartsWith("text=\"PurchaseSuccessTitle\"", Harness.Field(upsell, "alertTitle"));
+				Assert.DoesNotContain("is covered by", Harness.After(o, "click OptionsPlayerCell#3.ChangeType"));
+
+				string menu = Harness.After(h.Run("Menu", "show MainMenuViewController"), "show MainMenuViewController");
+				Assert.Equal("active=False", Harness.Field(menu, "PremiumButton"));
+				Assert.Equal("active=True", Harness.Field(menu, "PremiumLogo"));
+			}
+		}
+
+		[Fact]
+		public void DesignAndAnalyticsEventsAppearInTheLog()
+		{
+			string o = Harness.RunOnce("GameOptions",
+				"click DesignEventsSender.SendDesignEvent 1,0,15",
+				"click OfflineGameOptionsViewController.StartGame");
+			Assert.Contains("FB.AppEvents.LogEvent Session Start", o);
+			Assert.Contains("GameAnalytics design event: local_match_config_screen:without_popup:local_game_button", o);
+			Assert.Contains("GameAnalytics design event: local_match_config_screen:without_popup:show_video_ad", o);
+			Assert.Contains("FB.AppEvents.LogEvent Ad Video value=0 {\"fb_description\":\"Mostrar\"}", o);
+			Assert.Contains("GoogleAnalytics hit: EVENT category=Partidas_Offline action=Comienzo_Dominacion_mundial", o);
+			// PublicityController uses no ads: no video ad is fetched or shown.
+			Assert.DoesNotContain("HZVideoAd", o);
+			Assert.DoesNotContain("HZInterstitialAd.Show", o);
+		}
+
+		[Fact]
+		public void TheHouseAdShowsAndItsClickOpensTheRedirectUrl()
+		{
+			string o = Harness.RunOnce("Menu", "click MainMenuViewController.MoreGames", "show AdServices", "click MoreGames.OnClick");
+			string ad = Harness.After(o, "show AdServices");
+			Assert.Contains("AdServices 'Ad' active=True", ad);
+			Assert.Equal("active=False", Harness.Field(ad, "loading"));
+			Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.memoquest", Harness.After(o, "click MoreGames.OnClick"));
+		}
+
+		[Fact]
+		public void HelpOpensTheFaq()
+		{
+			string o = Harness.RunOnce("GameOptions", "click OfflineGameOptionsViewController.OpenHelp");
+			Assert.Contains("Application.OpenURL: ", Harness.After(o, "click OfflineGameOptionsViewController.OpenHelp"));
+		}
+
+		[Fact]
+		public void FacebookLoginUsesTheIdentityFromTheSettings()
+		{
+			using (Harness h = new Harness())
+			{
+				h.Settings["FB_USER_ID"] = "1001";
+				h.Settings["FB_USER_NAME"] = "Ana Diaz";
+				h.Settings["FB_USER_EMAIL"] = "ana@example.org";
+				string o = h.Run("Menu", "click LoginMethodViewController.LoginWithFB", "wait 0.5");
+				Assert.Contains("DATA LOGIN CALLBACK ID 1001 NAME Ana Diaz EMAIL ana@example.org", o);
+			}
+		}
+
+		[Fact]
+		public void BalancerUnreachableEndsInConnectionFailed()
+		{
+			string o = Harness.RunOnce("Menu",
+				"click MainMenuViewController.SetUserIdFromBrowser 42",
+				"click LoginMethodViewController.ConnectToBalancer",
+				"wait 3",
+				"show AlertViewController");
+			Assert.Contains("GoogleAnalytics hit: EVENT category=Ingreso al servidor action=Error label=LoadBalancer not reached", o);
+			string alert = Harness.After(o, "show AlertViewController");
+			Assert.Equal("active=True", Harness.Field(alert, "alertObject"));
+			Assert.StartsWith("text=\"ConnectionFailed\"", Harness.Field(alert, "label"));
+		}
+
+		[Fact]
+		public void ASavedLocalMatchResumesFromTheSaveFile()
+		{
+			using (Harness h = new Harness())
+			{
+				h.Run("GameOptions", "click OfflineGameOptionsViewController.StartGame", "wait 1", "click GameViewController.QuitSaving");
+				Hashtable saved = MiniJsonExtensions.hashtableFromJson(File.ReadAllText(Path.Combine(h.DataDir, "tegsavegame.teg")));
+				Hashtable owners = new Hashtable();
+				foreach (Hashtable player in (ArrayList)saved["Players"])
+					foreach (long nationId in (ArrayList)player["nationsOwnedIds"])
+						owners[nationId] = player["name"];
+				ArrayList troops = (ArrayList)saved["NationTroops"];
+
+				string o = h.Run("Menu", "click MainMenuViewController.PlayOffline", "map");
+				Assert.Contains("scene: Map", o);
+				MatchCollection rows = Regex.Matches(Harness.After(o, "map"), @"^(\d+) .* owner=(.+) \(id .*troops=(\d+)\r?$", RegexOptions.Multiline);
+				Assert.Equal(troops.Count, rows.Count);
+				foreach (Match row in rows)
+				{
+					long id = long.Parse(row.Groups[1].Value);
+					Assert.Equal(owners[id], row.Groups[2].Value);
+					Assert.Equal(troops[(int)id], long.Parse(row.Groups[3].Value));
+				}
+			}
+		}
+
+		[Fact]
+		public void JsonWholeNumbersAreLongOthersDoubleArraysArrayListObjectsHashtable()
+		{
+			Hashtable saved = new Hashtable {
+				{ "nationsOwnedIds", new ArrayList { 3, 17 } },
+				{ "phase", PlayerPhase.ATTACK },
+				{ "agressiveness", 0.85f },
+				{ "lost", false },
+				{ "name", "Ana \"A\" Díaz" },
+				{ "player", new Hashtable { { "colorId", 2 } } } };
+			Hashtable read = MiniJsonExtensions.hashtableFromJson(MiniJsonExtensions.toJson(saved));
+
+			ArrayList ids = Assert.IsType<ArrayList>(read["nationsOwnedIds"]);
+			Assert.Equal(new object[] { 3L, 17L }, ids.ToArray());
+			Assert.Equal((long)(int)PlayerPhase.ATTACK, read["phase"]);
+			Assert.Equal(0.85, Assert.IsType<double>(read["agressiveness"]), 5);
+			Assert.Equal(false, read["lost"]);
+			Assert.Equal("Ana \"A\" Díaz", read["name"]);
+			Assert.Equal(2L, Assert.IsType<Hashtable>(read["player"])["colorId"]);
+			Assert.Null(MiniJsonExtensions.hashtableFromJson("not json"));
+		}
+	}
+}
