@@ -150,6 +150,38 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void IssueSevenAConquestGivesACardAtTheEndOfTheTurnAndItsOwnNationGetsThreeTroops()
+		{
+			using (Harness h = new Harness())
+			{
+				// The human (26-49, 3 troops each; Turkey 20) attacks Egypt (1 troop); the next card is Aral's, the human's.
+				Hashtable game = SavedMatch(h);
+				int human = Seat(game, PlayerType.HUMAN_PLAYER_TYPE), cpu = Seat(game, PlayerType.CPU_PLAYER_TYPE);
+				Position(game, id => id >= 26 ? human : cpu, id => id == 26 ? 20 : (id == 17 ? 1 : 3), human, PlayerPhase.ATTACK);
+				ArrayList deck = (ArrayList)game["Cards"];
+				for (int i = 0; i < deck.Count; i++)
+					if (((Hashtable)deck[i])["nationId"].ToString() == "30")
+						game["CurrentCardIndex"] = i;
+				Save(h, game);
+
+				System.Collections.Generic.List<string> commands = new System.Collections.Generic.List<string> {
+					"click MainMenuViewController.PlayOffline", "wait 0.3", "tap 26", "tap 17" };
+				for (int i = 0; i < 10; i++)
+					commands.Add("click GameViewController.doAction");
+				commands.AddRange(new[] { "click MoveTroopTool.Ok", "click GameViewController.EndPhase", "click GameViewController.EndPhase",
+					"wait 0.5", "show SingleCardViewController", "map" });
+				string o = h.Run("Menu", commands.ToArray());
+
+				Assert.Contains("17 Egypt owner=" + Player(game, PlayerType.HUMAN_PLAYER_TYPE)["name"], o);
+				string card = Shown(o, "show SingleCardViewController");
+				Assert.Equal("active=True", Harness.Field(card, "singleCardPanel"));
+				Assert.StartsWith("text=\"ARAL\"", Harness.Field(card, "NationName"));
+				Assert.StartsWith("text=\"TroopsWillBeAddedToNation\"", Harness.Field(card, "info"));
+				Assert.Contains("30 Aral owner=" + Player(game, PlayerType.HUMAN_PLAYER_TYPE)["name"] + " (id " + Player(game, PlayerType.HUMAN_PLAYER_TYPE)["playerId"] + ", color " + Player(game, PlayerType.HUMAN_PLAYER_TYPE)["colorId"] + ") troops=6", Shown(o, "map"));
+			}
+		}
+
 		[Theory]
 		[InlineData(new[] { SHIP_A, SHIP_B, CANNON }, false)]
 		[InlineData(new[] { SHIP_A, CANNON, BALOON }, true)]
@@ -413,7 +445,10 @@ namespace Tests
 				Save(h, game);
 				o = h.Run("Menu", "click MainMenuViewController.PlayOffline", "wait 0.3",
 					"click GameViewController.EndPhase", "wait 0.5", "show Game");
-				Assert.Contains("'Player " + human + "'", Harness.Field(Shown(o, "show Game"), "winner"));
+				Assert.NotEqual("null", Harness.Field(Shown(o, "show Game"), "winner"));
+				Hashtable saved = Saved(h);
+				Assert.Equal("False", Player(saved, PlayerType.HUMAN_PLAYER_TYPE)["lost"].ToString());
+				Assert.Equal(((int)LostReason.LOST_REASON_OTHER_PLAYER_OBJECTIVE_ACHIEVED).ToString(), Player(saved, PlayerType.CPU_PLAYER_TYPE)["lostReason"].ToString());
 			}
 		}
 	}

@@ -50,11 +50,11 @@ namespace UnityEngine
 	/// <summary>Log to the console (standard output).</summary>
 	public static class Debug
 	{
-		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message) { Console.WriteLine(message ?? "Null"); }
 
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + (message ?? "Null")); }
 
-		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
+		public static void LogError(object message) { Console.WriteLine("Error: " + (message ?? "Null")); }
 
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 	}

@@ -54,8 +54,6 @@ namespace UnityEngine
 			m_Parent.m_Children.Insert(0, this);
 		}
 
-		public Transform GetChild(int index) { CheckAlive(); return m_Children[index]; }
-
 		public IEnumerator GetEnumerator() { CheckAlive(); return new List<Transform>(m_Children).GetEnumerator(); }
 	}
 
