@@ -55,7 +55,7 @@ namespace Tests
 		{
 			return new[] {
 				"click MainMenuViewController.Profile",
-				"wait 0.5",
+				"wait 1",
 				"click LoginMethodViewController.OpenRegisterPanel",
 				"type LoginMethodViewController.RegMailInput " + email,
 				"type LoginMethodViewController.RegPassInput " + password,
@@ -78,7 +78,7 @@ namespace Tests
 				"type LoginMethodViewController.mailInput " + email,
 				"type LoginMethodViewController.passInput " + password,
 				"click LoginMethodViewController.LoginWithEmail",
-				"wait 0.5",
+				"wait 1",
 				"show LoginMethodViewController",
 				"show MainMenuViewController" };
 		}
@@ -88,7 +88,7 @@ namespace Tests
 			h.Settings["FB_USER_ID"] = id;
 			h.Settings["FB_USER_NAME"] = name;
 			h.Settings["FB_USER_EMAIL"] = id + "@example.org";
-			return h.Run("Menu", "click LoginMethodViewController.Open", "click LoginMethodViewController.LoginWithFB", "wait 0.5", "show MainMenuViewController");
+			return h.Run("Menu", "click LoginMethodViewController.Open", "click LoginMethodViewController.LoginWithFB", "wait 1", "show MainMenuViewController");
 		}
 
 		/// <summary>
@@ -98,7 +98,8 @@ namespace Tests
 		/// </summary>
 		static string WinLocalMatch(Harness h)
 		{
-			h.Run("GameOptions", "click OfflineGameOptionsViewController.StartGame", "wait 0.5");
+			// Each turn start gives a point; by then the human's first turn has begun whoever started.
+			h.Run("GameOptions", "click OfflineGameOptionsViewController.StartGame", "wait 4");
 			string file = Path.Combine(h.DataDir, "tegsavegame.teg");
 			Hashtable game = MiniJsonExtensions.hashtableFromJson(File.ReadAllText(file));
 			game["RoundNumber"] = 5;
@@ -122,14 +123,14 @@ namespace Tests
 			game["NationTroops"] = troops;
 			File.WriteAllText(file, MiniJsonExtensions.toJson(game));
 
-			List<string> commands = new List<string> { "click MainMenuViewController.PlayOffline", "wait 0.5", "tap 0", "tap 5" };
+			List<string> commands = new List<string> { "click MainMenuViewController.PlayOffline", "wait 1", "tap 0", "tap 5" };
 			for (int i = 0; i < 6; i++)
 			{
 				commands.Add("click AttackNationTool.doAction");
 				commands.Add("wait 2");
 			}
 			commands.Add("click AlertViewController.Close");
-			commands.Add("wait 0.5");
+			commands.Add("wait 1");
 			commands.Add("show GameOverViewController");
 			commands.Add("show Player#0");
 			commands.Add("show Player#1");
@@ -175,7 +176,7 @@ namespace Tests
 					"click LoginMethodViewController.LoginWithEmail",
 					"wait 1",
 					"click ProfileViewController.Back",
-					"wait 0.5",
+					"wait 1",
 					"show MainMenuViewController" });
 				string o = RunWithServer(h, "Menu", commands.ToArray());
 				Assert.Equal("active=True", Harness.Field(Harness.After(o, "show LoginMethodViewController"), "successfullRegisterPanel"));
@@ -241,12 +242,12 @@ namespace Tests
 					"click LoginMethodViewController.OpenResetPasswordPanel",
 					"type LoginMethodViewController.resetPasswordInput nobody@example.org",
 					"click LoginMethodViewController.SendResetPassEmail",
-					"wait 0.5",
+					"wait 1",
 					"show LoginMethodViewController",
 					"click LoginMethodViewController.OpenResetPasswordPanel",
 					"type LoginMethodViewController.resetPasswordInput ana@example.org",
 					"click LoginMethodViewController.SendResetPassEmail",
-					"wait 0.5");
+					"wait 1");
 				Assert.StartsWith("text=\"No account is registered with nobody@example.org\"", Harness.Field(Harness.After(o, "show LoginMethodViewController"), "errorText"));
 				Match mail = Regex.Match(o, @"mail to ana@example.org: your new password is (\w+)");
 				Assert.True(mail.Success, o);
@@ -305,12 +306,12 @@ namespace Tests
 				Assert.DoesNotMatch("text=\"0\"", won);
 				LoginWithFacebook(blue, "1002", "Blue");
 
-				string o = blue.Run("Profile", "wait 0.5", "show ProfileViewController");
+				string o = blue.Run("Profile", "wait 1", "show ProfileViewController");
 				string profile = Harness.After(o, "show ProfileViewController");
 				Assert.StartsWith("text=\"0\"", Harness.Field(profile, "points"));
 				Assert.StartsWith("text=\"2\"", Harness.Field(profile, "position"));
 
-				o = red.Run("Profile", "wait 0.5", "show ProfileViewController");
+				o = red.Run("Profile", "wait 1", "show ProfileViewController");
 				profile = Harness.After(o, "show ProfileViewController");
 				Assert.StartsWith("text=\"Red\"", Harness.Field(profile, "userName"));
 				Assert.Equal(won, Harness.Field(profile, "points"));

@@ -14,7 +14,7 @@ using com.shephertz.app42.paas.sdk.csharp.user;
 /// </summary>
 public class JDSManager : IJDSManager
 {
-	public const string AVATAR_URL = "https://www.gravatar.com/avatar/";
+	public const string AVATAR_URL = "http://www.gravatar.com/avatar/";
 
 	private AccountService service = new AccountService();
 

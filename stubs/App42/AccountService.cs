@@ -201,7 +201,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
 		/// <summary>Runs the request against the store file in the background and posts the answer.</summary>
 		static void Answer<T>(Func<Dictionary<string, Account>, T> request, Action<T, string> answer)
 		{
-			ThreadPool.QueueUserWorkItem(delegate {
+			Thread worker = new Thread(delegate() {
 				T result = default(T);
 				string error = null;
 				try
@@ -214,6 +214,8 @@ namespace com.shephertz.app42.paas.sdk.csharp
 				}
 				UnityEngine.Host.Post(() => answer(result, error));
 			});
+			worker.IsBackground = true;
+			worker.Start();
 		}
 
 		/// <summary>Opens the store file exclusively (other clients wait), reads it, runs the request, writes it back.</summary>

@@ -14,7 +14,15 @@ namespace UnityEngine
 
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
-		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+		/// <summary>The file's text (UTF-8; a byte order mark is dropped).</summary>
+		public string text
+		{
+			get
+			{
+				using (StreamReader reader = new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true))
+					return reader.ReadToEnd();
+			}
+		}
 	}
 
 	/// <summary>An image: its size and bytes (never drawn).</summary>

@@ -17,15 +17,13 @@ namespace UnityEngine
 
 		public Transform transform { get { CheckAlive(); return m_GameObject.m_Transform; } }
 
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-
-		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 	}
 
 	/// <summary>A component that can be enabled and disabled.</summary>

@@ -494,8 +494,8 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += seconds;
 
-			keysUp = keysDown;
 			keysDown = keysPressed;
+			keysUp = keysPressed;
 			keysPressed = new HashSet<KeyCode>();
 
 			int count = posted.Count;

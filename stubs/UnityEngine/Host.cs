@@ -30,7 +30,8 @@ namespace UnityEngine
 		/// <summary>Runs one frame of that duration (deltaTime = seconds * timeScale).</summary>
 		public static void RunFrame(float seconds) { Engine.RunFrame(seconds); }
 
-		/// <summary>Input.GetKeyDown is true for the key during the next frame, GetKeyUp the one after.</summary>
+		/// <summary>A tap of the key: Input.GetKeyDown and GetKeyUp are both true during the next frame
+		/// (as the Android back key gives them).</summary>
 		public static void PressKey(KeyCode key) { Engine.keysPressed.Add(key); }
 
 		/// <summary>Sends "OnMouseDown", "OnMouseUp" or "OnMouseUpAsButton" to the GameObject's behaviours.</summary>

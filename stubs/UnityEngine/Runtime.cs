@@ -39,7 +39,7 @@ namespace UnityEngine
 		Escape = 27,
 	}
 
-	/// <summary>Keys pressed by the host: down for one frame, up the frame after.</summary>
+	/// <summary>Keys tapped by the host: down and up in the same frame.</summary>
 	public static class Input
 	{
 		public static bool GetKeyDown(KeyCode key) { return Engine.keysDown.Contains(key); }

@@ -1,0 +1,684 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.WebSockets;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Issue 12's jobs, tried as a user would: the server stand-in (stubs/server) runs as a process on a
+	/// free loopback port, and each player is a host example process of its own (its own data folder,
+	/// one shared account store), pointed at the server by the proxy setting as run.sh does. Then the
+	/// server-protocol branches those jobs rest on, with a plain WebSocket client.
+	/// </summary>
+	public class OnlineTests
+	{
+		// ---- the jobs ----
+
+		[Fact]
+		public void AServerForAnotherVersionEndsConnectingInTheUpdateAlert()
+		{
+			using (ServerProcess server = new ServerProcess("0.9"))
+			using (HostProcess a = new HostProcess(server, "a"))
+			{
+				a.Send("click MainMenuViewController.SetUserIdFromBrowser 42", "click MainMenuViewController.PlayOnline");
+				a.WaitFor("NeedsToUpdate");
+				string alert = a.Show("AlertViewController");
+				Assert.Equal("text=\"NeedToUpdate\" active=True", Harness.Field(alert, "label"));
+				Assert.Equal("active=True", Harness.Field(alert, "alertObject"));
+				Assert.Equal("interactable=True active=True", Harness.Field(alert, "optionalButton"));
+			}
+		}
+
+		[Fact]
+		public void QuickMatchWithAComputerSeatStartsTheSameBoardOnBothHosts()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b);
+				Dictionary<int, Tuple<string, int>> mapA = a.Map(), mapB = b.Map();
+				Assert.Equal(50, mapA.Count);
+				Assert.Equal(Render(mapA), Render(mapB));
+				Assert.Contains(mapA.Values, n => n.Item1 == a.UserId);
+				Assert.Contains(mapA.Values, n => n.Item1 == b.UserId);
+				Assert.Contains(mapA.Values, n => n.Item1.StartsWith("bot_"));
+			}
+		}
+
+		[Fact]
+		public void TheBotPlaysItsTurnsOnBothBoards()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b);
+				int botNations = Count(a.Map(), n => n.Item1.StartsWith("bot_"));
+				PlayReinforcementRounds(a, b);
+				Dictionary<int, Tuple<string, int>> mapA = a.Map(), mapB = b.Map();
+				Assert.Equal(Render(mapA), Render(mapB));
+				// Each nation starts with one troop; the bot placed its 5 + 3 reinforcements.
+				Assert.Equal(botNations + 8, Sum(mapA, n => n.Item1.StartsWith("bot_")));
+				Assert.Contains("\"FromUserId\":\"bot_", b.Output);
+			}
+		}
+
+		[Fact]
+		public void AnAttackByOneHostShowsOnTheOthersMap()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b);
+				PlayReinforcementRounds(a, b);
+				bool attacked = false;
+				for (int tries = 0; tries < 6 && !attacked; tries++)
+				{
+					foreach (HostProcess h in new[] { a, b })
+					{
+						HostProcess other = h == a ? b : a;
+						Dictionary<int, Tuple<string, int>> before = other.Map();
+						int from = -1, to = -1, most = 1;
+						foreach (KeyValuePair<int, Tuple<string, int>> n in before)
+						{
+							if (n.Value.Item1 != h.UserId || n.Value.Item2 <= most)
+								continue;
+							foreach (int c in Connections(n.Key))
+							{
+								if (before[c].Item1 != h.UserId)
+								{
+									from = n.Key;
+									to = c;
+									most = n.Value.Item2;
+								}
+							}
+						}
+						if (from < 0)
+							continue;
+						int mark = other.Output.Length;
+						h.Send("tap " + from, "tap " + to, "click GameViewController.doAction");
+						if (!other.TryWaitFor(new Regex("ATTACK_ACTION.*\"FromUserId\":\"" + Regex.Escape(h.UserId) + "\"|\"FromUserId\":\"" + Regex.Escape(h.UserId) + "\".*ATTACK_ACTION"), mark, 4))
+							continue;
+						Thread.Sleep(1500);
+						Dictionary<int, Tuple<string, int>> after = other.Map();
+						Assert.True(!before[from].Equals(after[from]) || !before[to].Equals(after[to]), "the attack changed nothing on the other host");
+						Assert.Equal(Render(h.Map()), Render(after));
+						attacked = true;
+						break;
+					}
+				}
+				Assert.True(attacked, "no human attack went through");
+			}
+		}
+
+		[Fact]
+		public void QuittingTheMatchShowsTheOtherHostThePlayerQuitAlert()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b);
+				int mark = a.Output.Length, markB = b.Output.Length;
+				b.Send("click GameViewController.Quit");
+				a.WaitFor("\"PlayerQuit\"", mark);
+				Assert.Contains(b.UserId, a.Output.Substring(mark));
+				string alert = a.Show("AlertViewController");
+				Assert.Equal("active=True", Harness.Field(alert, "alertObject"));
+				Assert.Equal("text=\"GeneralLeft\" active=True", Harness.Field(alert, "label"));
+				b.WaitFor("scene: Menu", markB);
+			}
+		}
+
+		[Fact]
+		public void AHostStartedAgainIsOfferedTheRejoinAndComesBackToTheSameBoard()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b);
+				PlayTurns(a, b, 1);
+				a.Stop();
+				using (HostProcess again = new HostProcess(server, a))
+				{
+					// The menu first refreshes the stored account (which sets the online user id).
+					again.Send("wait 2", "click MainMenuViewController.PlayOnline");
+					again.WaitFor("\"Connected\"");
+					Thread.Sleep(500);
+					Assert.Equal("active=True", Harness.Field(again.Show("LoginMethodViewController"), "rejoinMatchPanel"));
+					again.Send("click LoginMethodViewController.RejoinMatch");
+					again.WaitFor("scene: Map");
+					Thread.Sleep(3000);
+					Assert.Equal(Render(b.Map()), Render(again.Map()));
+					// The match goes on from there on both hosts.
+					PlayTurns(again, b, 1);
+					Assert.Equal(Render(b.Map()), Render(again.Map()));
+				}
+			}
+		}
+
+		[Fact]
+		public void AFreePlayersCustomRoomButtonShowsTheUpsell()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			{
+				a.Login();
+				a.Send("click CreateRoomViewController.Show");
+				string upsell = a.Show("OnlineUpsellingController");
+				Assert.Equal("active=True", Harness.Field(upsell, "upselling"));
+				Assert.Equal("active=False", Harness.Field(a.Show("CreateRoomViewController"), "createRoomPanel"));
+			}
+		}
+
+		[Fact]
+		public void AFailedConnectionYieldsConnectFailed()
+		{
+			UnityEngine.Host.Reset();
+			try
+			{
+				Online.ServerIP = "127.0.0.1:" + ServerProcess.FreePort();
+				Online.userId = "nobody";
+				Online.Connect();
+				string message = null;
+				for (int i = 0; i < 100 && message == null; i++)
+				{
+					UnityEngine.Host.RunFrame(0.05f);
+					Thread.Sleep(50);
+					message = Online.GetMessage();
+				}
+				Assert.Equal("ConnectFailed", MiniJsonExtensions.hashtableFromJson(message)["Command"]);
+				Assert.Null(Online.GetMessage());
+				Assert.False(Online.Instance.websocket.IsOpen);
+			}
+			finally
+			{
+				Online.ServerIP = null;
+				Online.userId = null;
+				UnityEngine.Host.Reset();
+			}
+		}
+
+		// ---- the server protocol the jobs rest on ----
+
+		[Fact]
+		public void TheServerAnswersPingAndRefusesATakenSlot()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (RawClient ann = new RawClient(server, "ann"))
+			using (RawClient ben = new RawClient(server, "ben"))
+			{
+				Assert.Contains("\"nomansland\"", ann.Next());
+				ben.Next();
+				ann.Send("{\"Command\":\"Ping\"}");
+				Assert.Contains("\"Pong\"", ann.Next());
+				ann.Send("{\"Command\":\"CreateMatchLobby\",\"GameType\":0,\"Slots\":[{\"SlotState\":0},{\"SlotState\":0}],\"Data\":{\"Slot\":0,\"Username\":\"Ann\",\"UserId\":\"ann\"}}");
+				Assert.Contains("\"JoinRoomSuccess\"", ann.Next());
+				Assert.Contains("\"UpdateMatchState\"", ann.Next());
+				ben.Send("{\"Command\":\"JoinRoom\",\"RoomId\":\"matchLobby_1\",\"Data\":{\"Slot\":0,\"Username\":\"Ben\",\"UserId\":\"ben\"}}");
+				Assert.Contains("\"JoinRoomFailed\"", ben.Next());
+				ben.Send("{\"Command\":\"JoinRoom\",\"RoomId\":\"matchLobby_9\",\"Data\":{\"Slot\":1,\"Username\":\"Ben\",\"UserId\":\"ben\"}}");
+				Assert.Contains("\"JoinRoomFailed\"", ben.Next());
+				ben.Send("{\"Command\":\"JoinRoom\",\"RoomId\":\"matchLobby_1\",\"Data\":{\"Slot\":1,\"Username\":\"Ben\",\"UserId\":\"ben\"}}");
+				Assert.Contains("\"JoinRoomSuccess\"", ben.Next());
+				string state = ann.Next();
+				Assert.Contains("\"UpdateMatchState\"", state);
+				Assert.Contains("\"Ben\"", state);
+			}
+		}
+
+		[Fact]
+		public void ResynchReplaysTheFirstStateAndEveryActionToAReconnectedPlayer()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (RawClient ann = new RawClient(server, "ann"))
+			{
+				string game;
+				using (RawClient ben = new RawClient(server, "ben"))
+				{
+					ann.Next();
+					ben.Next();
+					ann.Send("{\"Command\":\"CreateMatchLobby\",\"GameType\":0,\"Slots\":[{\"SlotState\":0},{\"SlotState\":0}],\"Data\":{\"Slot\":0,\"Username\":\"Ann\",\"UserId\":\"ann\"}}");
+					ann.Next();
+					ann.Next();
+					ben.Send("{\"Command\":\"JoinRoom\",\"RoomId\":\"matchLobby_1\",\"Data\":{\"Slot\":1,\"Username\":\"Ben\",\"UserId\":\"ben\"}}");
+					ben.Next();
+					ben.Next();
+					ann.Next();
+					ann.Send("{\"Command\":\"StartMatch\"}");
+					string start = ann.Next();
+					Assert.Contains("\"StartMatch\"", start);
+					Assert.Equal(start, ben.Next());
+					game = Canon(MiniJsonExtensions.hashtableFromJson(start)["Game"]);
+					ann.Send("{\"Command\":\"GameMessage\",\"MatchId\":\"match_1\",\"SenderId\":\"ann\",\"ActionData\":{\"ActionId\":0,\"FromUserId\":\"ann\",\"ActionType\":\"PLACE_TROOP_ACTION\"}}");
+					Assert.Contains("\"PLACE_TROOP_ACTION\"", ben.Next());
+				}
+				// Ben's socket closed: his seat is kept while the match goes on.
+				ann.Send("{\"Command\":\"GameMessage\",\"MatchId\":\"match_1\",\"SenderId\":\"ann\",\"ActionData\":{\"ActionId\":1,\"FromUserId\":\"ann\",\"ActionType\":\"END_TURN_ACTION\"}}");
+				Thread.Sleep(300);
+				using (RawClient ben = new RawClient(server, "ben"))
+				{
+					Assert.Contains("\"match_1\"", ben.Next());
+					ben.Send("{\"Command\":\"Resynch\",\"MatchId\":\"match_1\"}");
+					string resynch = ben.Next();
+					Assert.Contains("\"Resynch\"", resynch);
+					Assert.Equal(game, Canon(MiniJsonExtensions.hashtableFromJson(resynch)["Game"]));
+					Assert.Contains("\"PLACE_TROOP_ACTION\"", ben.Next());
+					Assert.Contains("\"END_TURN_ACTION\"", ben.Next());
+				}
+			}
+		}
+
+		// ---- helpers ----
+
+		/// <summary>
+		/// a logs in and opens a room with QuickMatch and makes seat 1 a computer; b logs in and its
+		/// QuickMatch takes the open seat; a clicks Begin; both hosts reach the Map.
+		/// </summary>
+		static void StartMatch(HostProcess a, HostProcess b)
+		{
+			a.Login();
+			b.Login();
+			a.WaitFor("\"MatchLobbyList\"");
+			a.Send("click OnlineGameOptionsViewController.QuickMatch");
+			a.WaitFor("\"UpdateMatchState\"");
+			a.Send("click RoomParticipant#1.click");
+			a.WaitFor("\"SlotState\":2");
+			b.WaitFor("matchLobby_1");
+			b.Send("click OnlineGameOptionsViewController.QuickMatch");
+			a.WaitFor(b.UserId);
+			a.Send("click CreateRoomViewController.Begin");
+			a.WaitFor("scene: Map");
+			b.WaitFor("scene: Map");
+			Thread.Sleep(1000);
+		}
+
+		/// <summary>
+		/// The two reinforcement rounds: each host, in turn, puts its troops on its strongest nation and
+		/// ends the phase (which does nothing when it is not its turn); the bot plays by itself.
+		/// </summary>
+		static void PlayReinforcementRounds(HostProcess a, HostProcess b)
+		{
+			for (int i = 0; i < 12 && Sum(a.Map(), n => true) < 50 + 3 * 8; i++)
+				PlayTurns(a, b, 1);
+			Assert.Equal(50 + 3 * 8, Sum(a.Map(), n => true));
+			Thread.Sleep(1500);
+		}
+
+		static void PlayTurns(HostProcess a, HostProcess b, int rounds)
+		{
+			for (int r = 0; r < rounds; r++)
+			{
+				foreach (HostProcess h in new[] { a, b })
+				{
+					Dictionary<int, Tuple<string, int>> map = h.Map();
+					int best = -1;
+					foreach (KeyValuePair<int, Tuple<string, int>> n in map)
+					{
+						if (n.Value.Item1 == h.UserId && (best < 0 || n.Value.Item2 > map[best].Item2))
+							best = n.Key;
+					}
+					List<string> commands = new List<string> { "tap " + best };
+					for (int i = 0; i < 6; i++)
+						commands.Add("click GameViewController.AddTroop");
+					commands.Add("click GameViewController.EndPhase");
+					h.Send(commands.ToArray());
+					Thread.Sleep(2500);
+				}
+			}
+		}
+
+		static int Count(Dictionary<int, Tuple<string, int>> map, Func<Tuple<string, int>, bool> which)
+		{
+			int count = 0;
+			foreach (Tuple<string, int> n in map.Values)
+				count += which(n) ? 1 : 0;
+			return count;
+		}
+
+		static int Sum(Dictionary<int, Tuple<string, int>> map, Func<Tuple<string, int>, bool> which)
+		{
+			int sum = 0;
+			foreach (Tuple<string, int> n in map.Values)
+				sum += which(n) ? n.Item2 : 0;
+			return sum;
+		}
+
+		static string Render(Dictionary<int, Tuple<string, int>> map)
+		{
+			StringBuilder text = new StringBuilder();
+			for (int i = 0; i < map.Count; i++)
+				text.Append(i + ":" + map[i].Item1 + ":" + map[i].Item2 + " ");
+			return text.ToString();
+		}
+
+		/// <summary>A JSON value written with its keys sorted, to compare two parses of it.</summary>
+		static string Canon(object value)
+		{
+			System.Collections.Hashtable table = value as System.Collections.Hashtable;
+			if (table != null)
+			{
+				List<string> keys = new List<string>();
+				foreach (object k in table.Keys)
+					keys.Add(k.ToString());
+				keys.Sort(StringComparer.Ordinal);
+				StringBuilder text = new StringBuilder("{");
+				foreach (string k in keys)
+					text.Append(k).Append(':').Append(Canon(table[k])).Append(',');
+				return text.Append('}').ToString();
+			}
+			System.Collections.ArrayList list = value as System.Collections.ArrayList;
+			if (list != null)
+			{
+				StringBuilder text = new StringBuilder("[");
+				foreach (object item in list)
+					text.Append(Canon(item)).Append(',');
+				return text.Append(']').ToString();
+			}
+			return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		static List<int> Connections(int nationId)
+		{
+			System.Collections.Hashtable data = MiniJsonExtensions.hashtableFromJson(File.ReadAllText(Path.Combine(ServerProcess.Repo(), "002_BestHTTP/src/Resources/MapData.json")));
+			List<int> ids = new List<int>();
+			foreach (System.Collections.Hashtable nation in (System.Collections.ArrayList)data["nations"])
+			{
+				if (Convert.ToInt32(nation["id"]) != nationId)
+					continue;
+				foreach (object c in (System.Collections.ArrayList)nation["connections"])
+					ids.Add(Convert.ToInt32(c));
+			}
+			return ids;
+		}
+
+		/// <summary>
+		/// The server stand-in as a process on a free loopback port, built once per test run.
+		/// </summary>
+		sealed class ServerProcess : IDisposable
+		{
+			static string built;
+			static readonly object buildGate = new object();
+
+			public int Port;
+			readonly Process process;
+			readonly StringBuilder output = new StringBuilder();
+
+			public ServerProcess(string clientVersion = null)
+			{
+				string dll = Build();
+				ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+				start.ArgumentList.Add(dll);
+				start.ArgumentList.Add("0");
+				if (clientVersion != null)
+					start.ArgumentList.Add(clientVersion);
+				process = Process.Start(start);
+				process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+				process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
+				for (int i = 0; i < 300 && Port == 0; i++)
+				{
+					Thread.Sleep(100);
+					lock (output)
+					{
+						Match m = Regex.Match(output.ToString(), @"listening on 127\.0\.0\.1:(\d+)");
+						if (m.Success)
+							Port = int.Parse(m.Groups[1].Value);
+					}
+				}
+				Assert.True(Port != 0, "the server did not start: " + output);
+			}
+
+			public static string Repo([CallerFilePath] string path = null)
+			{
+				return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), ".."));
+			}
+
+			static string Build()
+			{
+				lock (buildGate)
+				{
+					if (built != null)
+						return built;
+					string dir = Path.Combine(Path.GetTempPath(), "online-tests-server-" + Guid.NewGuid().ToString("N"));
+					ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+					foreach (string arg in new[] { "build", Path.Combine(Repo(), "stubs/server/Server.csproj"), "-o", dir, "-nologo", "-v", "quiet" })
+						start.ArgumentList.Add(arg);
+					using (Process p = Process.Start(start))
+					{
+						string log = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+						p.WaitForExit();
+						Assert.True(p.ExitCode == 0, "the server did not build: " + log);
+					}
+					built = Path.Combine(dir, "Server.dll");
+					return built;
+				}
+			}
+
+			public static int FreePort()
+			{
+				System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+				l.Start();
+				int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+				l.Stop();
+				return port;
+			}
+
+			public void Dispose()
+			{
+				try { process.Kill(); process.WaitForExit(5000); }
+				catch (Exception) { }
+			}
+		}
+
+		/// <summary>
+		/// One player: the host example (from this test run's output) as a process with its own data
+		/// folder, typing commands into it and reading what it prints.
+		/// </summary>
+		sealed class HostProcess : IDisposable
+		{
+			public readonly string Name;
+			public readonly string DataDir;
+			public readonly string Store;
+			public string UserId { get { return Name + "@example.com"; } }
+			readonly ServerProcess server;
+			Process process;
+			readonly StringBuilder output = new StringBuilder();
+
+			public HostProcess(ServerProcess server, string name, string store = null)
+			{
+				this.server = server;
+				Name = name;
+				DataDir = Path.Combine(Path.GetTempPath(), "online-tests-" + name + "-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(DataDir);
+				Store = store ?? Path.Combine(DataDir, "app42_store.json");
+				Start();
+			}
+
+			/// <summary>The same player started again (same data folder and account store).</summary>
+			public HostProcess(ServerProcess server, HostProcess before)
+			{
+				this.server = server;
+				Name = before.Name;
+				DataDir = before.DataDir;
+				Store = before.Store;
+				Start();
+			}
+
+			void Start()
+			{
+				ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = AppContext.BaseDirectory };
+				start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Example.dll"));
+				start.ArgumentList.Add("Menu");
+				start.Environment["GAME_DATA_DIR"] = DataDir;
+				start.Environment["APP42_STORE"] = Store;
+				start.Environment["http_proxy"] = "http://127.0.0.1:" + server.Port;
+				start.Environment["no_proxy"] = "127.0.0.1,localhost";
+				process = Process.Start(start);
+				process.OutputDataReceived += (s, e) => { lock (output) output.Append(e.Data).Append('\n'); };
+				process.ErrorDataReceived += (s, e) => { lock (output) output.Append(e.Data).Append('\n'); };
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
+				WaitFor("scene: Menu");
+			}
+
+			public string Output { get { lock (output) return output.ToString(); } }
+
+			public void Send(params string[] commands)
+			{
+				foreach (string command in commands)
+				{
+					process.StandardInput.WriteLine(command);
+					process.StandardInput.Flush();
+					Thread.Sleep(150);
+				}
+			}
+
+			public bool TryWaitFor(string text, int from = 0, double seconds = 30)
+			{
+				Stopwatch watch = Stopwatch.StartNew();
+				while (watch.Elapsed.TotalSeconds < seconds)
+				{
+					string o = Output;
+					if (o.Length > from && o.IndexOf(text, from, StringComparison.Ordinal) >= 0)
+						return true;
+					Thread.Sleep(100);
+				}
+				return false;
+			}
+
+			public bool TryWaitFor(Regex line, int from, double seconds)
+			{
+				Stopwatch watch = Stopwatch.StartNew();
+				while (watch.Elapsed.TotalSeconds < seconds)
+				{
+					string o = Output;
+					if (o.Length > from && line.IsMatch(o.Substring(from)))
+						return true;
+					Thread.Sleep(100);
+				}
+				return false;
+			}
+
+			public void WaitFor(string text, int from = 0)
+			{
+				Assert.True(TryWaitFor(text, from), Name + " never printed " + text + ":\n" + Tail());
+			}
+
+			string Tail()
+			{
+				string o = Output;
+				return o.Length > 4000 ? o.Substring(o.Length - 4000) : o;
+			}
+
+			/// <summary>What `show Type` printed.</summary>
+			public string Show(string type)
+			{
+				int mark = Output.Length;
+				Send("show " + type, "wait 0.1");
+				WaitFor("> wait 0.1\n", mark);
+				return Harness.After(Output, "show " + type, mark);
+			}
+
+			/// <summary>The `map`: nationId -> (owner's id, troops).</summary>
+			public Dictionary<int, Tuple<string, int>> Map()
+			{
+				int mark = Output.Length;
+				Send("map", "wait 0.1");
+				WaitFor("> wait 0.1\n", mark);
+				Dictionary<int, Tuple<string, int>> map = new Dictionary<int, Tuple<string, int>>();
+				foreach (Match m in Regex.Matches(Harness.After(Output, "map", mark), @"^(\d+) .* \(id (\S+), color \d+\) troops=(\d+)$", RegexOptions.Multiline))
+					map[int.Parse(m.Groups[1].Value)] = Tuple.Create(m.Groups[2].Value, int.Parse(m.Groups[3].Value));
+				return map;
+			}
+
+			/// <summary>Registers this player's account and logs in with it; ends in the online lobby.</summary>
+			public void Login()
+			{
+				Send("click MainMenuViewController.PlayOnline",
+					"click LoginMethodViewController.OpenRegisterPanel",
+					"type LoginMethodViewController.RegMailInput " + UserId,
+					"type LoginMethodViewController.RegPassInput secret-" + Name,
+					"type LoginMethodViewController.RegRePassinput secret-" + Name,
+					"click LoginMethodViewController.RegisterWithEmail");
+				WaitFor("action=Registro");
+				Send("type LoginMethodViewController.mailInput " + UserId,
+					"type LoginMethodViewController.passInput secret-" + Name,
+					"click LoginMethodViewController.LoginWithEmail");
+				WaitFor("scene: OnlineOptions");
+			}
+
+			/// <summary>The program is stopped (end of input), as a player closing it.</summary>
+			public void Stop()
+			{
+				try
+				{
+					process.StandardInput.Close();
+					if (!process.WaitForExit(15000))
+						process.Kill();
+				}
+				catch (Exception) { }
+			}
+
+			public void Dispose()
+			{
+				Stop();
+				try { process.Kill(); }
+				catch (Exception) { }
+			}
+		}
+
+		/// <summary>A bare WebSocket client of the server, telling it a user id as Online.Connect does.</summary>
+		sealed class RawClient : IDisposable
+		{
+			readonly ClientWebSocket socket = new ClientWebSocket();
+
+			public RawClient(ServerProcess server, string userId)
+			{
+				socket.ConnectAsync(new Uri("ws://127.0.0.1:" + server.Port + "/websocket?userId=" + userId), CancellationToken.None).Wait(10000);
+			}
+
+			public void Send(string text)
+			{
+				socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(text)), WebSocketMessageType.Text, true, CancellationToken.None).Wait(10000);
+			}
+
+			/// <summary>The next message, or null after 5 s.</summary>
+			public string Next()
+			{
+				MemoryStream message = new MemoryStream();
+				byte[] buffer = new byte[65536];
+				using (CancellationTokenSource cancel = new CancellationTokenSource(5000))
+				{
+					while (true)
+					{
+						WebSocketReceiveResult r;
+						try { r = socket.ReceiveAsync(new ArraySegment<byte>(buffer), cancel.Token).Result; }
+						catch (Exception) { return null; }
+						message.Write(buffer, 0, r.Count);
+						if (r.EndOfMessage)
+							return Encoding.UTF8.GetString(message.ToArray());
+					}
+				}
+			}
+
+			public void Dispose()
+			{
+				try { socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None).Wait(2000); }
+				catch (Exception) { }
+				socket.Dispose();
+			}
+		}
+	}
+}
