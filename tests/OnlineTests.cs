@@ -294,7 +294,10 @@ namespace Tests
 			a.WaitFor("\"UpdateMatchState\"");
 			a.Send("click RoomParticipant#1.click");
 			a.WaitFor("\"SlotState\":2");
-			b.WaitFor("matchLobby_1");
+			// b's room list is polled once a second: the second one from now shows the computer seat.
+			int mark = b.Output.Length;
+			b.WaitFor("matchLobby_1", mark);
+			b.WaitFor("matchLobby_1", b.Output.IndexOf("matchLobby_1", mark, StringComparison.Ordinal) + 1);
 			b.Send("click OnlineGameOptionsViewController.QuickMatch");
 			a.WaitFor(b.UserId);
 			a.Send("click CreateRoomViewController.Begin");
