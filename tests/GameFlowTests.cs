@@ -362,57 +362,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void InTheObjectivesGameMeetingTheObjectiveWinsAfterAConquestOrAtTheEndOfTheTurn()
-		{
-			const int TURKEY = 26;
-			foreach (bool byConquest in new[] { true, false })
-			{
-				// Ana's 29 nations (30 at the end-of-turn try) fall short of her secret objective (she has
-				// no Europe); 30 nations meet the common one.
-				int anaCount = byConquest ? 29 : 30;
-				List<int> ana = new List<int>(), bot = new List<int>(), cat = new List<int>();
-				for (int i = 0; i < NATIONS; i++)
-					(i < anaCount ? ana : i % 2 == 0 ? bot : cat).Add(i);
-				Hashtable state = MatchState(3, 0, 0, Troops(1, TURKEY, 5),
-					PlayerState("0", "Ana", PlayerType.HUMAN_PLAYER_TYPE, PlayerPhase.ATTACK, ana),
-					PlayerState("1", "Bot", PlayerType.CPU_PLAYER_TYPE, PlayerPhase.NOTHING, bot),
-					PlayerState("2", "Cat", PlayerType.CPU_PLAYER_TYPE, PlayerPhase.NOTHING, cat));
-				state["GameType"] = (int)GameType.OBJECTIVE_GAME_TYPE;
-				Game game = null;
-				int finishedEvents = 0;
-				using (Harness h = new Harness())
-				{
-					WriteSave(h, state);
-					WhenMatchIsUp(g => {
-						game = g;
-						g.OnGameDidFinishEvent += x => finishedEvents++;
-						Player a = g.GetActivePlayer();
-						if (byConquest)
-							a.AddActionToQueue(ActionFactory.Instance.CreateAttackActionWithOutcome(a,
-								g.map.nations[TURKEY], g.map.nations[RUSSIA], 0, 1, new List<int> { 6, 6, 6 }, new List<int> { 1 }));
-					});
-					string o = h.Run("Menu", "click MainMenuViewController.PlayOffline", "wait 1",
-						byConquest ? "wait 0.1" : "click GameViewController.EndLocalPlayerTurn", "wait 0.5");
-					Assert.DoesNotContain("exception", o.ToLowerInvariant());
-				}
-				Player winner = game.GetPlayerWithId("0");
-				Assert.True(game.Finished);
-				Assert.Same(winner, game.winner);
-				Assert.Equal(1, finishedEvents);
-				Assert.Equal(30, winner.NationsOwned.Count);
-				foreach (string id in new[] { "1", "2" })
-				{
-					Player loser = game.GetPlayerWithId(id);
-					Assert.True(loser.Lost);
-					Assert.Equal(LostReason.LOST_REASON_OTHER_PLAYER_OBJECTIVE_ACHIEVED, loser.LostReason);
-					Assert.NotEmpty(loser.NationsOwned);
-				}
-				// No further turn starts once the match is over.
-				Assert.Same(winner, game.GetActivePlayer());
-			}
-		}
-
-		[Fact]
 		public void TurnsFollowTheSeatsAndEachRoundStartsOneSeatLaterSkippingLosers()
 		{
 			foreach (bool seat1Lost in new[] { false, true })

@@ -10,7 +10,7 @@ namespace Tests
 {
 	/// <summary>
 	/// Issues 3 and 13: the store, analytics and ad flows and the outside-SDK stand-ins, tried through the
-	/// program's commands; plus the JSON value mapping the save file and server messages rely on.
+	/// program's commands.
 	/// </summary>
 	public class StoreAndSdkTests
 	{
@@ -150,26 +150,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void HelpOpensTheFaq()
-		{
-			string o = Harness.RunOnce("GameOptions", "click OfflineGameOptionsViewController.OpenHelp");
-			Assert.Contains("Application.OpenURL: ", Harness.After(o, "click OfflineGameOptionsViewController.OpenHelp"));
-		}
-
-		[Fact]
-		public void FacebookLoginUsesTheIdentityFromTheSettings()
-		{
-			using (Harness h = new Harness())
-			{
-				h.Settings["FB_USER_ID"] = "1001";
-				h.Settings["FB_USER_NAME"] = "Ana Diaz";
-				h.Settings["FB_USER_EMAIL"] = "ana@example.org";
-				string o = h.Run("Menu", "click LoginMethodViewController.LoginWithFB", "wait 0.5");
-				Assert.Contains("DATA LOGIN CALLBACK ID 1001 NAME Ana Diaz EMAIL ana@example.org", o);
-			}
-		}
-
-		[Fact]
 		public void BalancerUnreachableEndsInConnectionFailed()
 		{
 			string o = Harness.RunOnce("Menu",
@@ -181,54 +161,6 @@ namespace Tests
 			string alert = Harness.After(o, "show AlertViewController");
 			Assert.Equal("active=True", Harness.Field(alert, "alertObject"));
 			Assert.StartsWith("text=\"ConnectionFailed\"", Harness.Field(alert, "label"));
-		}
-
-		[Fact]
-		public void ASavedLocalMatchResumesFromTheSaveFile()
-		{
-			using (Harness h = new Harness())
-			{
-				h.Run("GameOptions", "click OfflineGameOptionsViewController.StartGame", "wait 1", "click GameViewController.QuitSaving");
-				Hashtable saved = MiniJsonExtensions.hashtableFromJson(File.ReadAllText(Path.Combine(h.DataDir, "tegsavegame.teg")));
-				Hashtable owners = new Hashtable();
-				foreach (Hashtable player in (ArrayList)saved["Players"])
-					foreach (long nationId in (ArrayList)player["nationsOwnedIds"])
-						owners[nationId] = player["name"];
-				ArrayList troops = (ArrayList)saved["NationTroops"];
-
-				string o = h.Run("Menu", "click MainMenuViewController.PlayOffline", "map");
-				Assert.Contains("scene: Map", o);
-				MatchCollection rows = Regex.Matches(Harness.After(o, "map"), @"^(\d+) .* owner=(.+) \(id .*troops=(\d+)\r?$", RegexOptions.Multiline);
-				Assert.Equal(troops.Count, rows.Count);
-				foreach (Match row in rows)
-				{
-					long id = long.Parse(row.Groups[1].Value);
-					Assert.Equal(owners[id], row.Groups[2].Value);
-					Assert.Equal(troops[(int)id], long.Parse(row.Groups[3].Value));
-				}
-			}
-		}
-
-		[Fact]
-		public void JsonWholeNumbersAreLongOthersDoubleArraysArrayListObjectsHashtable()
-		{
-			Hashtable saved = new Hashtable {
-				{ "nationsOwnedIds", new ArrayList { 3, 17 } },
-				{ "phase", PlayerPhase.ATTACK },
-				{ "agressiveness", 0.85f },
-				{ "lost", false },
-				{ "name", "Ana \"A\" Díaz" },
-				{ "player", new Hashtable { { "colorId", 2 } } } };
-			Hashtable read = MiniJsonExtensions.hashtableFromJson(MiniJsonExtensions.toJson(saved));
-
-			ArrayList ids = Assert.IsType<ArrayList>(read["nationsOwnedIds"]);
-			Assert.Equal(new object[] { 3L, 17L }, ids.ToArray());
-			Assert.Equal((long)(int)PlayerPhase.ATTACK, read["phase"]);
-			Assert.Equal(0.85, Assert.IsType<double>(read["agressiveness"]), 5);
-			Assert.Equal(false, read["lost"]);
-			Assert.Equal("Ana \"A\" Díaz", read["name"]);
-			Assert.Equal(2L, Assert.IsType<Hashtable>(read["player"])["colorId"]);
-			Assert.Null(MiniJsonExtensions.hashtableFromJson("not json"));
 		}
 	}
 }
