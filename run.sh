@@ -13,7 +13,9 @@ dotnet build example/Example.csproj -nologo -v quiet
 if [ -z "$SERVER_PORT" ]; then
 	dotnet build stubs/server/Server.csproj -nologo -v quiet
 	LOG=$(mktemp)
-	dotnet stubs/server/bin/Debug/net10.0/Server.dll 0 ${SERVER_CLIENT_VERSION:+"$SERVER_CLIENT_VERSION"} > "$LOG" 2>&1 &
+	SERVER_DLL=stubs/server/bin/Debug/net10.0/Server.dll
+	[ -n "$BUILD_TAG" ] && SERVER_DLL=/tmp/build_$BUILD_TAG/bin/Server/Debug/net10.0/Server.dll
+	dotnet "$SERVER_DLL" 0 ${SERVER_CLIENT_VERSION:+"$SERVER_CLIENT_VERSION"} > "$LOG" 2>&1 &
 	SERVER_PID=$!
 	trap 'kill $SERVER_PID 2>/dev/null; rm -f "$LOG"' EXIT
 	for i in $(seq 1 100); do

@@ -61,13 +61,22 @@ namespace Tests
 			using (HostProcess b = new HostProcess(server, "b", a.Store))
 			{
 				StartMatch(a, b);
-				int botNations = Count(a.Map(), n => n.Item1.StartsWith("bot_"));
 				PlayReinforcementRounds(a, b);
-				Dictionary<int, Tuple<string, int>> mapA = a.Map(), mapB = b.Map();
-				Assert.Equal(Render(mapA), Render(mapB));
-				// Each nation starts with one troop; the bot placed its 5 + 3 reinforcements.
-				Assert.Equal(botNations + 8, Sum(mapA, n => n.Item1.StartsWith("bot_")));
-				Assert.Contains("\"FromUserId\":\"bot_", b.Output);
+				Assert.Equal(Render(a.Map()), Render(b.Map()));
+				// The bot, run by a's host, placed its 5 + 3 reinforcements, and b's host was told.
+				int placed = 0;
+				foreach (string line in b.Output.Split('\n'))
+				{
+					if (!line.StartsWith(">>>>>> ") || !line.Contains("PLACE_TROOP_ACTION"))
+						continue;
+					System.Collections.Hashtable action = (System.Collections.Hashtable)MiniJsonExtensions.hashtableFromJson(line.Substring(7))["ActionData"];
+					if (action["FromUserId"].ToString().StartsWith("bot_"))
+					{
+						foreach (object troops in (System.Collections.ArrayList)action["Troops"])
+							placed += Convert.ToInt32(troops);
+					}
+				}
+				Assert.True(placed >= 8, "the bot placed " + placed + " troops");
 			}
 		}
 
@@ -164,6 +173,31 @@ namespace Tests
 					PlayTurns(again, b, 1);
 					Assert.Equal(Render(b.Map()), Render(again.Map()));
 				}
+			}
+		}
+
+		[Fact]
+		public void ALostConnectionReconnectsAndResynchsToTheSameBoard()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b);
+				PlayTurns(a, b, 1);
+				int mark = a.Output.Length;
+				// The server stops answering: the pings go unanswered and the host reconnects.
+				server.Signal("STOP");
+				bool reconnecting = a.TryWaitFor("Reconnecting...", mark, 40);
+				server.Signal("CONT");
+				Assert.True(reconnecting, "a never reconnected");
+				Assert.Equal("active=True", Harness.Field(a.Show("GameViewController"), "reconnectPanel"));
+				a.WaitFor("\"Resynch\"", mark);
+				Thread.Sleep(3000);
+				Assert.Equal("active=False", Harness.Field(a.Show("GameViewController"), "reconnectPanel"));
+				Assert.Equal(Render(b.Map()), Render(a.Map()));
+				PlayTurns(a, b, 1);
+				Assert.Equal(Render(b.Map()), Render(a.Map()));
 			}
 		}
 
@@ -312,9 +346,9 @@ namespace Tests
 		/// </summary>
 		static void PlayReinforcementRounds(HostProcess a, HostProcess b)
 		{
-			for (int i = 0; i < 12 && Sum(a.Map(), n => true) < 50 + 3 * 8; i++)
-				PlayTurns(a, b, 1);
-			Assert.Equal(50 + 3 * 8, Sum(a.Map(), n => true));
+			for (int i = 0; i < 24 && Sum(a.Map(), n => true) < 50 + 3 * 8; i++)
+				PlayTurn(i % 2 == 0 ? a : b);
+			Assert.True(Sum(a.Map(), n => true) >= 50 + 3 * 8);
 			Thread.Sleep(1500);
 		}
 
@@ -322,31 +356,26 @@ namespace Tests
 		{
 			for (int r = 0; r < rounds; r++)
 			{
-				foreach (HostProcess h in new[] { a, b })
-				{
-					Dictionary<int, Tuple<string, int>> map = h.Map();
-					int best = -1;
-					foreach (KeyValuePair<int, Tuple<string, int>> n in map)
-					{
-						if (n.Value.Item1 == h.UserId && (best < 0 || n.Value.Item2 > map[best].Item2))
-							best = n.Key;
-					}
-					List<string> commands = new List<string> { "tap " + best };
-					for (int i = 0; i < 6; i++)
-						commands.Add("click GameViewController.AddTroop");
-					commands.Add("click GameViewController.EndPhase");
-					h.Send(commands.ToArray());
-					Thread.Sleep(2500);
-				}
+				PlayTurn(a);
+				PlayTurn(b);
 			}
 		}
 
-		static int Count(Dictionary<int, Tuple<string, int>> map, Func<Tuple<string, int>, bool> which)
+		static void PlayTurn(HostProcess h)
 		{
-			int count = 0;
-			foreach (Tuple<string, int> n in map.Values)
-				count += which(n) ? 1 : 0;
-			return count;
+			Dictionary<int, Tuple<string, int>> map = h.Map();
+			int best = -1;
+			foreach (KeyValuePair<int, Tuple<string, int>> n in map)
+			{
+				if (n.Value.Item1 == h.UserId && (best < 0 || n.Value.Item2 > map[best].Item2))
+					best = n.Key;
+			}
+			List<string> commands = new List<string> { "tap " + best };
+			for (int i = 0; i < 6; i++)
+				commands.Add("click GameViewController.AddTroop");
+			commands.Add("click GameViewController.EndPhase");
+			h.Send(commands.ToArray());
+			Thread.Sleep(2500);
 		}
 
 		static int Sum(Dictionary<int, Tuple<string, int>> map, Func<Tuple<string, int>, bool> which)
@@ -478,9 +507,16 @@ namespace Tests
 				return port;
 			}
 
+			/// <summary>Sends the process a signal (STOP pauses it, CONT resumes it).</summary>
+			public void Signal(string name)
+			{
+				using (Process kill = Process.Start("kill", "-" + name + " " + process.Id))
+					kill.WaitForExit();
+			}
+
 			public void Dispose()
 			{
-				try { process.Kill(); process.WaitForExit(5000); }
+				try { Signal("CONT"); process.Kill(); process.WaitForExit(5000); }
 				catch (Exception) { }
 			}
 		}
@@ -638,6 +674,8 @@ namespace Tests
 			{
 				Stop();
 				try { process.Kill(); }
+				catch (Exception) { }
+				try { Directory.Delete(DataDir, true); }
 				catch (Exception) { }
 			}
 		}

@@ -42,9 +42,11 @@ public class Online : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Opens a new socket to ServerIP; the server answers with "Connected".
+	/// Opens a new socket to ServerIP (closing the one before, if any); the server answers with
+	/// "Connected".
 	/// </summary>
 	public static void Connect() {
+		Disconnect();
 		WebSocket ws = new WebSocket(new Uri("ws://" + ServerIP + "/websocket?userId=" + Uri.EscapeDataString(userId)));
 		ws.OnMessage += Instance.OnMessage;
 		ws.OnError += Instance.OnError;

@@ -240,8 +240,15 @@ namespace StandInServer
 						continue;
 					string text = Encoding.UTF8.GetString(message.ToArray());
 					message.SetLength(0);
-					lock (gate)
-						OnMessage(client, text);
+					try
+					{
+						lock (gate)
+							OnMessage(client, text);
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("server: " + client.UserId + " sent what this stand-in cannot read (" + ex.Message + "): " + text);
+					}
 				}
 			}
 			catch (Exception)
