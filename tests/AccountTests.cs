@@ -237,7 +237,8 @@ namespace Tests
 		{
 			using (Harness h = NewHarness())
 			{
-				Register(h, "ana@example.org", "secret1");
+				// An address is the same account whatever the case of its letters.
+				Register(h, "Ana@Example.org", "secret1");
 				string o = h.Run("Menu",
 					"click LoginMethodViewController.OpenResetPasswordPanel",
 					"type LoginMethodViewController.resetPasswordInput nobody@example.org",
@@ -249,7 +250,7 @@ namespace Tests
 					"click LoginMethodViewController.SendResetPassEmail",
 					"wait 1");
 				Assert.StartsWith("text=\"No account is registered with nobody@example.org\"", Harness.Field(Harness.After(o, "show LoginMethodViewController"), "errorText"));
-				Match mail = Regex.Match(o, @"mail to ana@example.org: your new password is (\w+)");
+				Match mail = Regex.Match(o, @"mail to Ana@Example.org: your new password is (\w+)");
 				Assert.True(mail.Success, o);
 
 				o = h.Run("Menu", LoginCommands("ana@example.org", mail.Groups[1].Value));
@@ -299,8 +300,8 @@ namespace Tests
 			using (Harness blue = NewHarness())
 			{
 				blue.Settings["APP42_STORE"] = red.Settings["APP42_STORE"];
-				// The human seat is named "Red": an account of that name gets the match's points.
-				LoginWithFacebook(red, "1001", "Red");
+				// The human seat is named after the logged-in player, whose account gets the match's points.
+				LoginWithFacebook(red, "1001", "Ana Ruiz");
 				string won = Harness.Field(Harness.After(WinLocalMatch(red), "show GameOverViewController"), "points");
 				Assert.NotNull(won);
 				Assert.DoesNotMatch("text=\"0\"", won);
@@ -313,7 +314,7 @@ namespace Tests
 
 				o = red.Run("Profile", "wait 1", "show ProfileViewController");
 				profile = Harness.After(o, "show ProfileViewController");
-				Assert.StartsWith("text=\"Red\"", Harness.Field(profile, "userName"));
+				Assert.StartsWith("text=\"Ana Ruiz\"", Harness.Field(profile, "userName"));
 				Assert.Equal(won, Harness.Field(profile, "points"));
 				Assert.StartsWith("text=\"1\"", Harness.Field(profile, "position"));
 

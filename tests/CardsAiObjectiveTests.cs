@@ -236,6 +236,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ANewLocalMatchStartsEachSeatsExchangesAndPointsAtZero()
+		{
+			using (Harness h = new Harness())
+			{
+				// What an earlier match left behind.
+				h.SetPrefs(() => {
+					for (int id = 0; id < 6; id++)
+					{
+						PlayerPrefs.SetInt("Player" + id + "ExchangesMadeOffline", 3);
+						PlayerPrefs.SetInt("Player" + id + "PointsOffline", 40);
+					}
+				});
+				string o = h.Run("GameOptions", "click OfflineGameOptionsViewController.StartGame", "wait 0.3", "show Player#0", "show Player#1");
+				foreach (string seat in new[] { "show Player#0", "show Player#1" })
+				{
+					Assert.Equal("0", Harness.Field(Shown(o, seat), "exchangesMade"));
+					Assert.True(int.Parse(Harness.Field(Shown(o, seat), "points")) <= 1);
+				}
+			}
+		}
+
+		[Fact]
 		public void OnlyTheReinforcementPhaseAllowsAnExchange()
 		{
 			using (Harness h = new Harness())

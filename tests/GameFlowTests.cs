@@ -195,7 +195,7 @@ namespace Tests
 				string o = h.Run("GameOptions",
 					"click OfflineGameOptionsViewController.StartGame", "wait 5", "map", "show GameViewController",
 					"click GameViewController.QuitSaving", "wait 0.5", "click MainMenuViewController.PlayOffline", "wait 0.5",
-					"map", "show GameViewController");
+					"map", "show GameViewController", "show PlayerInBanner#0", "show PlayerInBanner#1");
 				int quit = o.IndexOf("> click GameViewController.QuitSaving", StringComparison.Ordinal);
 				Assert.Contains("scene: Menu", o.Substring(quit));
 				string before = Harness.After(o, "map"), after = Harness.After(o, "map", quit);
@@ -203,6 +203,9 @@ namespace Tests
 				Assert.Equal(Board(before), Board(after));
 				Assert.Equal("5", Text(Harness.After(o, "show GameViewController"), "AvailableUnits"));
 				Assert.Equal("5", Text(Harness.After(o, "show GameViewController", quit), "AvailableUnits"));
+				// The resumed banner marks the round's last seat (round 0 opens with seat 0: seat 1 closes it).
+				Assert.Equal("active=False", Harness.Field(Harness.After(o, "show PlayerInBanner#0", quit), "Last"));
+				Assert.Equal("active=True", Harness.Field(Harness.After(o, "show PlayerInBanner#1", quit), "Last"));
 
 				o = h.Run("Menu", "click MainMenuViewController.PlayOffline", "wait 0.5",
 					"click GameViewController.QuitWithoutSaving", "wait 0.5", "click MainMenuViewController.PlayOffline", "wait 0.5");

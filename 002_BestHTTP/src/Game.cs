@@ -153,7 +153,7 @@ public class Game : MonoBehaviour {
 		roundNumber = 0;
 		roundFirstPlayerIndex = 0;
 		activePlayerIndex = 0;
-		GameViewController.Instance.playersBanner.setLastInRound (PreviousSeat (roundFirstPlayerIndex));
+		ShowLastInRound ();
 		players[activePlayerIndex].StartTurn ();
 	}
 
@@ -170,10 +170,17 @@ public class Game : MonoBehaviour {
 			roundNumber ++;
 			roundFirstPlayerIndex = NextSeat (roundFirstPlayerIndex);
 			seat = roundFirstPlayerIndex;
-			GameViewController.Instance.playersBanner.setLastInRound (PreviousSeat (roundFirstPlayerIndex));
+			ShowLastInRound ();
 		}
 		activePlayerIndex = seat;
 		players[activePlayerIndex].StartTurn ();
+	}
+
+	/// <summary>
+	/// Marks on the players banner the seat that closes the round.
+	/// </summary>
+	public void ShowLastInRound () {
+		GameViewController.Instance.playersBanner.setLastInRound (PreviousSeat (roundFirstPlayerIndex));
 	}
 
 	int NextSeat (int seat) {
@@ -268,9 +275,11 @@ public class Game : MonoBehaviour {
 
 	/// <summary>
 	/// Reads what SaveState writes. With no players yet (a resumed or online match) it creates one
-	/// object per saved player; otherwise (a resynch) it updates the players it has, in order.
+	/// object per saved player (the banner is built and told the round's last seat after it);
+	/// otherwise (a resynch) it updates the players it has, in order, and tells the banner.
 	/// </summary>
 	public void UpdateState (Hashtable gameHt) {
+		bool resynch = players.Count > 0;
 		gameType = (GameType)int.Parse (gameHt["GameType"].ToString ());
 		roundNumber = int.Parse (gameHt["RoundNumber"].ToString ());
 		roundFirstPlayerIndex = int.Parse (gameHt["RoundFirstPlayer"].ToString ());
@@ -305,6 +314,9 @@ public class Game : MonoBehaviour {
 		for (int i = 0; i < playersData.Count; i++) {
 			players[i].game = this;
 			players[i].UpdateState (playersData[i] as Hashtable);
+		}
+		if (resynch) {
+			ShowLastInRound ();
 		}
 	}
 

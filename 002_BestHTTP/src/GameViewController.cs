@@ -230,6 +230,7 @@ public class GameViewController : MonoBehaviour {
 				cpuController.gameViewController = this;
 		}
 		playersBanner.Init (game.Players);
+		game.ShowLastInRound ();
 		UpdatePlayerTool ();
 		UpdatePlayersTurnLabel();
 		UpdateStatusLabel(game.GetActivePlayer());
@@ -293,6 +294,9 @@ public class GameViewController : MonoBehaviour {
 				player.colorId = (int)playerColors[x];
 
 				player.playerId = ""+x;
+				// A new match starts each seat's offline totals at 0; a resumed one reads them back.
+				PlayerPrefs.SetInt("Player"+x+"ExchangesMadeOffline", 0);
+				PlayerPrefs.SetInt("Player"+x+"PointsOffline", 0);
 				
 				messages.Add (player.playerId, new List<string>());
 				
@@ -358,6 +362,7 @@ public class GameViewController : MonoBehaviour {
 			}
 		}
 		playersBanner.Init (game.Players);
+		game.ShowLastInRound ();
 		Instance.ShowObjective();
 		UpdatePlayerTool ();
 		UpdatePlayersTurnLabel();

@@ -13,8 +13,9 @@ public class OptionsPlayerCell : MonoBehaviour {
 	public InputField playerName;
 
 	void Start () {
+		// A human seat is named after the logged-in player, so the match's points reach the account.
 		if (playerName.text == string.Empty) {
-			playerName.text = ColorManager.getName(position);
+			playerName.text = human && PlayerPrefs.HasKey("PlayerName") ? PlayerPrefs.GetString("PlayerName") : ColorManager.getName(position);
 		}
 
 		// A seat set open in the scene counts from the start.

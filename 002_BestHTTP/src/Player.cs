@@ -149,8 +149,8 @@ public class Player : MonoBehaviour {
 		conqueredNationsInTurn.Clear ();
 		attackedByInTurn.Clear ();
 		hasReceivedCardThisTurn = false;
-		// Each turn start adds one point. Offline, the new total is written at once so it survives
-		// across matches.
+		// Each turn start adds one point. Offline, the new total is written at once so a resumed
+		// match reads it back; a new match starts it at 0.
 		points ++;
 		if (!Data.Instance.online) {
 			PlayerPrefs.SetInt ("Player"+playerId+"PointsOffline", points);

@@ -1,6 +1,7 @@
 // Stand-in for the App42 (ShepHertz) sign-in/account service: only the calls JDSManager makes.
 // Accounts, points, achievements and subscriptions live in one JSON file shared by every client on
-// this machine (env APP42_STORE, default app42_store.json in the system temp folder). It grants no role.
+// this machine (env APP42_STORE, default app42_store.json in the system temp folder). It holds no
+// roles: every user it answers has an empty role list. Addresses and user names match whatever their case.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +47,6 @@ namespace com.shephertz.app42.paas.sdk.csharp
 			public string email;
 			public string firstName;
 			public string facebookId;
-			public List<string> roles = new List<string>();
 			public int points;
 			public List<int> achievements = new List<int>();
 			public List<Subscription> subscriptions = new List<Subscription>();
@@ -124,13 +124,12 @@ namespace com.shephertz.app42.paas.sdk.csharp
 			}, answer);
 		}
 
-		/// <summary>Removes the user's subscriptions and the given roles.</summary>
+		/// <summary>Removes the user's subscriptions (it holds no roles to remove).</summary>
 		public void RevokePremium(string userName, string[] roles, Action<string, string> answer)
 		{
 			Answer(accounts => {
 				Account account = Find(accounts, userName);
 				account.subscriptions.Clear();
-				account.roles.RemoveAll(r => roles.Contains(r));
 				return "Premium deleted for " + userName;
 			}, answer);
 		}
@@ -183,7 +182,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
 		{
 			if (account == null)
 				return null;
-			User user = new User { userName = account.userName, email = account.email, roleList = new List<string>(account.roles) };
+			User user = new User { userName = account.userName, email = account.email };
 			user.GetProfile().firstName = account.firstName;
 			return user;
 		}
@@ -237,7 +236,9 @@ namespace com.shephertz.app42.paas.sdk.csharp
 				}
 				using (file)
 				{
-					Dictionary<string, Account> accounts = file.Length == 0 ? new Dictionary<string, Account>() : JsonSerializer.Deserialize<Dictionary<string, Account>>(file, jsonOptions);
+					Dictionary<string, Account> accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+					if (file.Length > 0)
+						accounts = new Dictionary<string, Account>(JsonSerializer.Deserialize<Dictionary<string, Account>>(file, jsonOptions), StringComparer.OrdinalIgnoreCase);
 					T result = request(accounts);
 					file.SetLength(0);
 					JsonSerializer.Serialize(file, accounts, jsonOptions);
