@@ -7,15 +7,17 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
 {
 	/// <summary>
 	/// The typed commands (a user's hands and eyes):
-	///   click Type[#n].Method [arg]   calls what a button would: the method on the active object of that type
-	///                                 (the n-th, from 0, when there are several; an inactive one if none is active)
-	///   type Type[#n].field text      types into that field: InputField/Text text, Slider value, Toggle isOn
+	///   click Type[#n].Method [arg]   calls what a button would: the public method on the active object of that type
+	///                                 (the n-th, from 0, when there are several; an inactive one if none is active);
+	///                                 through the button wired to it, if any; never a purchase answer or under a cover
+	///   type Type[#n].field text      types into that field: InputField text, Slider value, Toggle isOn; not under a cover
 	///   tap nationId                  mouse down and up on that nation
 	///   key KeyCode                   presses a key for one frame
 	///   wait seconds                  lets the frames run for that long
@@ -25,7 +27,15 @@ namespace Example
 	/// </summary>
 	public class Commands
 	{
-		const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		const BindingFlags PUBLIC = BindingFlags.Instance | BindingFlags.Public;
+
+		/// <summary>Methods that only a purchase answer runs: no button does.</summary>
+		static readonly HashSet<string> purchaseAnswers = new HashSet<string> {
+			"UpsellingController.SuccessCallback", "UpsellingController.FailCallback",
+			"MainMenuUpsellingController.SuccessCallback", "MainMenuUpsellingController.FailCallback",
+			"OnlineUpsellingController.SuccessCallback", "OnlineUpsellingController.FailCallback",
+			"OfflineGameOptionsViewController.SetUpUnrestricted",
+		};
 
 		readonly TextWriter output;
 		readonly Frames frames;
@@ -220,16 +230,29 @@ namespace Example
 			string target, method;
 			SplitMember(spec, out target, out method);
 			Component c = Target(target, true);
-			GameObject cover = Kit.CoverOver(c.gameObject);
-			if (cover != null)
-				throw new CommandException(target + " is covered by '" + cover.name + "' (active): the press reaches that instead");
+			Uncovered(c, target);
+			if (purchaseAnswers.Contains(c.GetType().Name + "." + method))
+				throw new CommandException(c.GetType().Name + "." + method + " answers a purchase: no button runs it");
 			int count = arg == null ? 0 : 1;
 			MethodInfo m = null;
 			for (Type t = c.GetType(); t != null && m == null; t = t.BaseType)
-				m = t.GetMethods(ALL | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == count);
+				m = t.GetMethods(PUBLIC | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == count);
 			if (m == null)
-				throw new CommandException(c.GetType().Name + " has no method " + method + " taking " + count + " argument" + (count == 1 ? "" : "s"));
+				throw new CommandException(c.GetType().Name + " has no public method " + method + " taking " + count + " argument" + (count == 1 ? "" : "s"));
 			object[] args = count == 0 ? new object[0] : new object[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+			List<Kit.Wire> wires = Kit.WiresTo(c, method);
+			if (wires.Count > 0)
+			{
+				Kit.Wire w = wires.Find(x => x.args.SequenceEqual(args));
+				if (w == null)
+					throw new CommandException("no button runs " + method + " " + arg);
+				if (!w.button.gameObject.activeInHierarchy)
+					throw new CommandException("button '" + w.button.name + "' is not shown: nothing to press");
+				if (!w.button.interactable || !w.button.enabled)
+					throw new CommandException("button '" + w.button.name + "' is not interactable: the press does nothing");
+				ExecuteEvents.Execute(w.button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+				return;
+			}
 			object result = m.Invoke(c, args);
 			if (m.ReturnType == typeof(IEnumerator))
 				((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
@@ -243,24 +266,26 @@ namespace Example
 			string target, member;
 			SplitMember(spec, out target, out member);
 			Component c = Target(target, true);
-			FieldInfo f = null;
-			for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
-				f = t.GetField(member, ALL | BindingFlags.DeclaredOnly);
+			Uncovered(c, target);
+			FieldInfo f = c.GetType().GetField(member, PUBLIC);
 			if (f == null)
-				throw new CommandException(c.GetType().Name + " has no field " + member);
+				throw new CommandException(c.GetType().Name + " has no public field " + member);
 			object value = f.GetValue(c);
 			if (value is InputField)
 				((InputField)value).text = text;
-			else if (value is Text)
-				((Text)value).text = text;
 			else if (value is Slider)
 				((Slider)value).value = float.Parse(text, CultureInfo.InvariantCulture);
 			else if (value is Toggle)
 				((Toggle)value).isOn = (bool)Convert(text, typeof(bool));
-			else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
-				throw new CommandException(member + " is a " + f.FieldType.Name + ": nothing to type into");
 			else
-				f.SetValue(c, Convert(text, f.FieldType));
+				throw new CommandException(member + " is a " + f.FieldType.Name + ": only an InputField, a Slider or a Toggle takes typing");
+		}
+
+		static void Uncovered(Component c, string target)
+		{
+			GameObject cover = Kit.CoverOver(c.gameObject);
+			if (cover != null)
+				throw new CommandException(target + " is covered by '" + cover.name + "' (active): the press reaches that instead");
 		}
 
 		static Map TheMap()
@@ -323,7 +348,7 @@ namespace Example
 			if (value == null)
 				return "null";
 			UnityEngine.Object u = value as UnityEngine.Object;
-			if (u != null && u == null)
+			if ((object)u != null && u == null)
 				return "null (destroyed)";
 			if (value is GameObject)
 				return "active=" + ((GameObject)value).activeSelf;
@@ -335,6 +360,7 @@ namespace Example
 				if (value is Text) return "text=" + Quote(((Text)value).text) + " " + active;
 				if (value is Slider) return "value=" + ((Slider)value).value.ToString(CultureInfo.InvariantCulture) + " " + active;
 				if (value is Toggle) return "isOn=" + ((Toggle)value).isOn + " " + active;
+				if (value is Image) return "sprite=" + Short(((Image)value).sprite) + " color=" + ((Image)value).color + " " + active;
 				if (value is Selectable) return "interactable=" + ((Selectable)value).interactable + " " + active;
 				if (value is Transform) return "'" + c.gameObject.name + "' " + active;
 				if (value is Behaviour) active += " enabled=" + ((Behaviour)value).enabled;

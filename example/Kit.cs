@@ -1,8 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -19,6 +22,16 @@ namespace Example
 		static readonly List<Component> built = new List<Component>();
 		static GameObject prefabs;
 		static readonly Dictionary<GameObject, GameObject> covers = new Dictionary<GameObject, GameObject>();
+		static readonly List<Wire> wires = new List<Wire>();
+
+		/// <summary>One entry of a button's On Click list: a public method of a scene object, with its arguments.</summary>
+		public class Wire
+		{
+			public Button button;
+			public Component target;
+			public string method;
+			public object[] args;
+		}
 
 		/// <summary>
 		/// Fields that a scene leaves empty because the code keeps run-time state in them.
@@ -38,6 +51,7 @@ namespace Example
 		{
 			built.Clear();
 			covers.Clear();
+			wires.Clear();
 			prefabs = null;
 			New<UnityEngine.EventSystems.EventSystem>("EventSystem");
 			builder();
@@ -108,6 +122,23 @@ namespace Example
 			if (covers.TryGetValue(go, out cover) && !IsNull(cover) && cover.activeInHierarchy)
 				return cover;
 			return null;
+		}
+
+		/// <summary>Wires button to target's method, as the scene's On Click list does: a click on the button runs it.</summary>
+		public static void OnClick(Button button, Component target, string method, params object[] args)
+		{
+			MethodInfo m = target.GetType().GetMethod(method, args.Select(a => a.GetType()).ToArray());
+			button.onClick.AddListener(() => {
+				try { m.Invoke(target, args); }
+				catch (TargetInvocationException e) { ExceptionDispatchInfo.Throw(e.InnerException); }
+			});
+			wires.Add(new Wire { button = button, target = target, method = method, args = args });
+		}
+
+		/// <summary>The buttons wired to that method of that object.</summary>
+		public static List<Wire> WiresTo(Component target, string method)
+		{
+			return wires.FindAll(w => w.target == target && w.method == method);
 		}
 
 		public static bool IsGameType(Type t)

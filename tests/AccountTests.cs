@@ -156,9 +156,11 @@ namespace Tests
 					"type LoginMethodViewController.RegPassInput secret1",
 					"type LoginMethodViewController.RegRePassinput secret2",
 					"show LoginMethodViewController",
+					"click LoginMethodViewController.RegisterWithEmail",
 					"type LoginMethodViewController.RegRePassinput secret1",
 					"show LoginMethodViewController");
 				Assert.StartsWith("interactable=False", Harness.Field(Harness.After(o, "show LoginMethodViewController"), "registerButton"));
+				Assert.StartsWith("error:", Harness.After(o, "click LoginMethodViewController.RegisterWithEmail"));
 				int second = o.IndexOf("> type LoginMethodViewController.RegRePassinput secret1");
 				Assert.StartsWith("interactable=True", Harness.Field(Harness.After(o, "show LoginMethodViewController", second), "registerButton"));
 			}

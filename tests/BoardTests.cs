@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -203,15 +204,32 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AFreePlayerCannotOpenTheSeatsBehindTheRestrictionButtons()
+		public void WhatAFreePlayersHandCannotReachIsRefused()
 		{
-			string o = Harness.RunOnce("GameOptions",
+			// A purchase answer, a covered seat (clicked and typed into), a field that is no input, a disabled button.
+			string[] refused = {
+				"click UpsellingController.SuccessCallback true",
+				"click OfflineGameOptionsViewController.SetUpUnrestricted",
 				"click OptionsPlayerCell#3.ChangeType",
-				"show OptionsPlayerCell#3",
-				"show OfflineGameOptionsViewController");
-			Assert.StartsWith("error:", Shown(o, "click OptionsPlayerCell#3.ChangeType"));
-			Assert.Equal("False", Harness.Field(Shown(o, "show OptionsPlayerCell#3"), "human"));
-			Assert.Equal("2", Harness.Field(Shown(o, "show OfflineGameOptionsViewController"), "playerAmount"));
+				"type OptionsPlayerCell#5.playerName Eve",
+				"type OptionsPlayerCell#4.human true",
+				"click OfflineGameOptionsViewController.SetGameType 1",
+				"click OfflineGameOptionsViewController.StartGame" };
+			string o = Harness.RunOnce("GameOptions", refused.Concat(new[] {
+				"show OptionsPlayerCell#4", "show OfflineGameOptionsViewController", "show UpsellingController" }).ToArray());
+			foreach (string command in refused.Where(c => !c.Contains("SetGameType")))
+				Assert.StartsWith("error:", Shown(o, command));
+			Assert.DoesNotContain("scene: Map", o);
+			Assert.Equal("False", Harness.Field(Shown(o, "show OptionsPlayerCell#4"), "human"));
+			string options = Shown(o, "show OfflineGameOptionsViewController");
+			Assert.Equal("2", Harness.Field(options, "playerAmount"));
+			Assert.Equal("True", Harness.Field(options, "restricted"));
+			Assert.Equal("active=False", Harness.Field(Shown(o, "show UpsellingController"), "alertPopup"));
+
+			// A hidden button: a free player's Show brings the upsell, and Next lies on the panel it left hidden.
+			o = Harness.RunOnce("OnlineOptions", "click CreateRoomViewController.Show", "click CreateRoomViewController.Next", "show CreateRoomViewController");
+			Assert.StartsWith("error:", Shown(o, "click CreateRoomViewController.Next"));
+			Assert.Equal("active=False", Harness.Field(Shown(o, "show CreateRoomViewController"), "finalBoard"));
 		}
 
 		[Fact]

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Threading;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -316,61 +316,38 @@ namespace Tests
 			}
 		}
 
-		/// <summary>Completes a premium purchase from the test, as the store would (seats 3-6 open).</summary>
-		static void BuyPremium(Harness h)
-		{
-			object gate = new object();
-			bool done = false;
-			Thread poster = new Thread(() => {
-				for (int i = 0; i < 600 && !done; i++)
-				{
-					Host.Post(() => {
-						lock (gate)
-						{
-							if (done)
-								return;
-							foreach (Component c in Host.Components(typeof(UpsellingController)))
-								if (((UpsellingController)c).alertPopup.activeSelf)
-									done = true;
-							if (!done)
-								return;
-						}
-						Unibiller.CompletePurchaseForTest(StoreController.PREMIUM_ID);
-					});
-					Thread.Sleep(20);
-				}
-			});
-			poster.IsBackground = true;
-			poster.Start();
-			h.Run("GameOptions", "click UpsellingController.ShowUpselling", "click UpsellingController.purchase premium", "wait 1");
-		}
-
 		[Fact]
-		public void IssueNineSecretObjectivesNeedFourSeatsAndOpenWithTheObjective()
+		public void IssueNineSecretObjectivesNeedFourSeatsWhichAFreePlayerHasAndOpenWithTheObjective()
 		{
-			using (Harness h = new Harness())
+			string o = Harness.RunOnce("GameOptions",
+				"click OfflineGameOptionsViewController.SetGameType 1",
+				"show OfflineGameOptionsViewController",
+				"click OptionsPlayerCell#2.ChangeType",
+				"click OptionsPlayerCell#2.ChangeType",
+				"click OptionsPlayerCell#4.ChangeType",
+				"click OptionsPlayerCell#4.ChangeType",
+				"show OfflineGameOptionsViewController#0",
+				"click OfflineGameOptionsViewController.StartGame",
+				"wait 0.5",
+				"click GameViewController.ShowObjective",
+				"show GameViewController",
+				"show Player#0", "show Player#1", "show Player#2", "show Player#3");
+			Assert.Contains("interactable=False", Harness.Field(Shown(o, "show OfflineGameOptionsViewController"), "StartButton"));
+			Assert.Contains("interactable=True", Harness.Field(Shown(o, "show OfflineGameOptionsViewController#0"), "StartButton"));
+			Assert.Contains("action=Comienzo_Objetivos_secretos", o);
+			string view = Shown(o, "show GameViewController");
+			Assert.Equal("active=True", Harness.Field(view, "SecretObjectiveBanner"));
+			Assert.Equal("active=True", Harness.Field(view, "SecretObjectivePanel"));
+			Assert.StartsWith("text=\"Objective", Harness.Field(view, "objectiveDescription"));
+			// Seats 0, 1, 2 and 4, each with an objective of its own.
+			System.Collections.Generic.HashSet<string> colors = new System.Collections.Generic.HashSet<string>(), objectives = new System.Collections.Generic.HashSet<string>();
+			for (int i = 0; i < 4; i++)
 			{
-				BuyPremium(h);
-				string o = h.Run("GameOptions",
-					"click OfflineGameOptionsViewController.SetGameType 1",
-					"show OfflineGameOptionsViewController",
-					"click OptionsPlayerCell#2.ChangeType",
-					"click OptionsPlayerCell#2.ChangeType",
-					"click OptionsPlayerCell#3.ChangeType",
-					"click OptionsPlayerCell#3.ChangeType",
-					"show OfflineGameOptionsViewController#0",
-					"click OfflineGameOptionsViewController.StartGame",
-					"wait 0.5",
-					"click GameViewController.ShowObjective",
-					"show GameViewController");
-				Assert.Contains("interactable=False", Harness.Field(Shown(o, "show OfflineGameOptionsViewController"), "StartButton"));
-				Assert.Contains("interactable=True", Harness.Field(Shown(o, "show OfflineGameOptionsViewController#0"), "StartButton"));
-				Assert.Contains("action=Comienzo_Objetivos_secretos", o);
-				string view = Shown(o, "show GameViewController");
-				Assert.Equal("active=True", Harness.Field(view, "SecretObjectiveBanner"));
-				Assert.Equal("active=True", Harness.Field(view, "SecretObjectivePanel"));
-				Assert.StartsWith("text=\"Objective", Harness.Field(view, "objectiveDescription"));
+				colors.Add(Harness.Field(Shown(o, "show Player#" + i), "colorId"));
+				objectives.Add(Harness.Field(Shown(o, "show Player#" + i), "objectiveId"));
 			}
+			Assert.Equal(new[] { "0", "1", "2", "4" }, colors.OrderBy(c => c));
+			Assert.Equal(4, objectives.Count);
 		}
 
 		[Fact]

@@ -158,7 +158,7 @@ namespace Tests
 					"wait 6", "show GameViewController", TapAll(),
 					"click GameViewController.AddTroop", "click GameViewController.AddTroop", "click GameViewController.AddTroop",
 					"click GameViewController.AddTroop", "click GameViewController.AddTroop", "click GameViewController.Ok", "map",
-					"wait 12", "show GameViewController", TapAll(),
+					"show PlaceTroopTool", "wait 12", "show GameViewController", TapAll(),
 					"click GameViewController.AddTroop", "click GameViewController.AddTroop", "click GameViewController.AddTroop",
 					"click GameViewController.AddTroop", "click GameViewController.Ok", "map"));
 				Assert.DoesNotContain("exception", o.ToLowerInvariant());
@@ -170,6 +170,10 @@ namespace Tests
 				Assert.Equal(3, owners.Count);
 				foreach (int i in new[] { 0, 1, 2 })
 					Assert.Contains("position: " + i, Harness.After(o, "show PlayerInBanner#" + i));
+				// The ring is lit on the row of the player whose turn it is, and on no other.
+				Assert.Single(new[] { 0, 1, 2 }, i => Harness.Field(Harness.After(o, "show PlayerInBanner#" + i), "ring").StartsWith("sprite='ringOn'"));
+				// The placement's end removed the selected nation's glow: the tool's field points at a destroyed object.
+				Assert.Equal("null (destroyed)", Harness.Field(Harness.After(o, "show PlaceTroopTool"), "selectedNationGlow"));
 
 				// Red's troops right after each placement: one per nation plus 5, then plus 8.
 				int first = o.IndexOf("> click GameViewController.Ok", StringComparison.Ordinal);

@@ -316,8 +316,9 @@ namespace Tests
 		// ---- helpers ----
 
 		/// <summary>
-		/// a logs in and opens a room with QuickMatch and makes seat 1 a computer; b logs in and its
-		/// QuickMatch takes the open seat; a clicks Begin; both hosts reach the Map.
+		/// a logs in and opens a room with QuickMatch and makes seats 1 and 4 computers (a secret-objectives
+		/// room begins with four seats taken); b logs in and its QuickMatch takes the open seat; a clicks
+		/// Begin; both hosts reach the Map.
 		/// </summary>
 		static void StartMatch(HostProcess a, HostProcess b)
 		{
@@ -326,7 +327,7 @@ namespace Tests
 			a.WaitFor("\"MatchLobbyList\"");
 			a.Send("click OnlineGameOptionsViewController.QuickMatch");
 			a.WaitFor("\"UpdateMatchState\"");
-			a.Send("click RoomParticipant#1.click");
+			a.Send("click RoomParticipant#1.click", "click RoomParticipant#4.click");
 			a.WaitFor("\"SlotState\":2");
 			// b's room list is polled once a second: the second one from now shows the computer seat.
 			int mark = b.Output.Length;

@@ -5,8 +5,8 @@ namespace Example
 {
 	/// <summary>
 	/// GameOptions: OfflineGameOptionsViewController with six OptionsPlayerCell (positions 0-5; seat 0
-	/// human and seat 1 computer, the rest closed), its start and restriction buttons, the upselling and
-	/// store controllers and the help stand-in.
+	/// human and seat 1 computer, the rest closed), its start button (wired to StartGame) and restriction
+	/// buttons, the upselling and store controllers and the help stand-in.
 	/// </summary>
 	public static class GameOptionsScene
 	{
@@ -17,6 +17,7 @@ namespace Example
 			OfflineGameOptionsViewController options = Kit.New<OfflineGameOptionsViewController>("OfflineGameOptionsViewController", canvas);
 			GameObject o = options.gameObject;
 			options.StartButton = Kit.New<Button>("StartButton", o);
+			Kit.OnClick(options.StartButton, options, "StartGame");
 
 			GameObject seats = Kit.Obj("Players", o);
 			options.players = new OptionsPlayerCell[6];
@@ -30,13 +31,15 @@ namespace Example
 				options.players[i] = cell;
 			}
 
-			// A free player may not open seats 3-5: a restriction button lies over each (shown by SetUpRestricted).
-			options.restrictionButtons = new Button[3];
-			for (int i = 0; i < 3; i++)
+			// A free player may not open seats 3 and 5 (as the online lobby closes them for one): a restriction
+			// button lies over each (shown by SetUpRestricted).
+			int[] restricted = { 3, 5 };
+			options.restrictionButtons = new Button[restricted.Length];
+			for (int i = 0; i < restricted.Length; i++)
 			{
-				options.restrictionButtons[i] = Kit.New<Button>("Restriction" + (i + 3), seats);
+				options.restrictionButtons[i] = Kit.New<Button>("Restriction" + restricted[i], seats);
 				options.restrictionButtons[i].gameObject.SetActive(false);
-				Kit.Cover(options.players[i + 3].gameObject, options.restrictionButtons[i].gameObject);
+				Kit.Cover(options.players[restricted[i]].gameObject, options.restrictionButtons[i].gameObject);
 			}
 
 			Upselling.Build<UpsellingController>(canvas);

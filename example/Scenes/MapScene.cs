@@ -37,6 +37,10 @@ namespace Example
 			view.colorCircleConquistedBanner = Kit.New<Image>("ColorCircle", view.conquistedCountryBanner);
 			view.StatusButton = Kit.New<Button>("StatusButton", v);
 			view.StatusLabel = Kit.New<Text>("StatusLabel", view.StatusButton.gameObject);
+			view.cardsButton = Kit.New<Button>("CardsButton", v);
+			Kit.OnClick(view.cardsButton, view, "ShowCards");
+			view.secretObjectiveButton = Kit.New<Button>("SecretObjectiveButton", v);
+			Kit.OnClick(view.secretObjectiveButton, view, "ShowObjective");
 
 			GameObject banner = Kit.Prefab("SlideBannerPlayerChange");
 			Kit.Add<SlideBannerPlayerChange>(banner);
@@ -65,6 +69,7 @@ namespace Example
 			cards.cardsPanel = Kit.Obj("CardsPanel", cards.gameObject, false);
 			cards.cardsContainer = Kit.Obj("CardsContainer", cards.cardsPanel).transform;
 			cards.exchangeButton = Kit.New<Button>("ExchangeButton", cards.cardsPanel);
+			Kit.OnClick(cards.exchangeButton, cards, "Exchange");
 			GameObject card = Kit.Prefab("UI_Card");
 			UI_Card uiCard = Kit.Add<UI_Card>(card);
 			uiCard.upperFill = Kit.New<LayoutElement>("UpperFill", card);

@@ -53,6 +53,7 @@ namespace Example
 			login.RegPassInput = Kit.New<InputField>("RegPassInput", login.registerPanel);
 			login.RegRePassinput = Kit.New<InputField>("RegRePassInput", login.registerPanel);
 			login.registerButton = Kit.New<Button>("RegisterButton", login.registerPanel);
+			Kit.OnClick(login.registerButton, login, "RegisterWithEmail");
 			login.resetPasswordPanel = Kit.Obj("ResetPasswordPanel", l, false);
 			login.resetPasswordInput = Kit.New<InputField>("ResetPasswordInput", login.resetPasswordPanel);
 			login.errorPanel = Kit.Obj("ErrorPanel", l, false);

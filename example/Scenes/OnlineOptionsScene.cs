@@ -19,6 +19,7 @@ namespace Example
 			GameObject o = online.gameObject;
 			online.mainPanel = Kit.Obj("MainPanel", o);
 			online.seeRooms = Kit.New<Button>("SeeRooms", online.mainPanel);
+			Kit.OnClick(online.seeRooms, online, "SeeRooms");
 			online.userName = Kit.New<Text>("UserName", online.mainPanel);
 			online.userRank = Kit.New<Text>("UserRank", online.mainPanel);
 			online.roomsAvailable = Kit.New<Text>("RoomsAvailable", online.mainPanel);
@@ -37,12 +38,17 @@ namespace Example
 			create.createRoomPanel = online.createRoomPanel;
 			create.RoomCreated = online.roomCreatedPanel;
 			create.chooseGamemode = Kit.Obj("ChooseGamemode", online.createRoomPanel);
+			Kit.OnClick(Kit.New<Button>("WorldDomination", create.chooseGamemode), create, "SetGameType", 0);
+			Kit.OnClick(Kit.New<Button>("SecretObjectives", create.chooseGamemode), create, "SetGameType", 1);
 			create.finalBoard = Kit.Obj("FinalBoard", online.createRoomPanel, false);
 			create.title = Kit.New<Text>("Title", online.createRoomPanel);
 			create.prevBtn = Kit.New<Button>("Previous", online.createRoomPanel);
 			create.nextBtn = Kit.New<Button>("Next", online.createRoomPanel);
+			Kit.OnClick(create.prevBtn, create, "Previous");
+			Kit.OnClick(create.nextBtn, create, "Next");
 			create.singleRoom = Room(Kit.Obj("SingleRoom", online.roomCreatedPanel));
 			create.beginButton = Kit.New<Button>("Begin", online.roomCreatedPanel);
+			Kit.OnClick(create.beginButton, create, "Begin");
 			create.spinner = Kit.Obj("Spinner", online.roomCreatedPanel, false);
 			create.onlineUpsellingController = Upselling.Build<OnlineUpsellingController>(canvas);
 
