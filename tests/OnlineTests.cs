@@ -12,10 +12,10 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 12's jobs, tried as a user would: the server stand-in (stubs/server) runs as a process on a
-	/// free loopback port, and each player is a host example process of its own (its own data folder,
-	/// one shared account store), pointed at the server by the proxy setting as run.sh does. Then the
-	/// server-protocol branches those jobs rest on, with a plain WebSocket client.
+	/// Issues 12 and 17's jobs, tried as a user would: the server stand-in (stubs/server) runs as a
+	/// process on a free loopback port, and each player is a host example process of its own (its own
+	/// data folder, one shared account store), pointed at the server by the proxy setting as run.sh
+	/// does. Then the server-protocol branches those jobs rest on, with a plain WebSocket client.
 	/// </summary>
 	public class OnlineTests
 	{
@@ -130,21 +130,50 @@ namespace Tests
 		}
 
 		[Fact]
-		public void QuittingTheMatchShowsTheOtherHostThePlayerQuitAlert()
+		public void TheActivePlayersQuitShowsTheOtherHostTheAlertAndItsTurnStarts()
 		{
 			using (ServerProcess server = new ServerProcess())
 			using (HostProcess a = new HostProcess(server, "a"))
 			using (HostProcess b = new HostProcess(server, "b", a.Store))
 			{
 				StartMatch(a, b);
-				int mark = a.Output.Length, markB = b.Output.Length;
-				b.Send("click GameViewController.Quit");
-				a.WaitFor("\"PlayerQuit\"", mark);
-				Assert.Contains(b.UserId, a.Output.Substring(mark));
-				string alert = a.Show("AlertViewController");
+				// The bot may open round 0; the first human to place quits on its turn.
+				HostProcess quitter = null;
+				for (int i = 0; i < 20 && quitter == null; i++)
+					quitter = Tool(a).StartsWith("PlaceTroopTool") ? a : Tool(b).StartsWith("PlaceTroopTool") ? b : null;
+				HostProcess other = quitter == a ? b : a;
+				int mark = other.Output.Length, markQ = quitter.Output.Length;
+				quitter.Send("click GameViewController.Quit");
+				other.WaitFor("\"PlayerQuit\"", mark);
+				Assert.Contains(quitter.UserId, other.Output.Substring(mark));
+				string alert = other.Show("AlertViewController");
 				Assert.Equal("active=True", Harness.Field(alert, "alertObject"));
 				Assert.Equal("text=\"GeneralLeft\" active=True", Harness.Field(alert, "label"));
-				b.WaitFor("scene: Menu", markB);
+				bool turn = false;
+				for (int i = 0; i < 60 && !turn; i++)
+					turn = Tool(other).StartsWith("PlaceTroopTool");
+				Assert.True(turn, "the other host's turn never started");
+				quitter.WaitFor("scene: Menu", markQ);
+			}
+		}
+
+		[Fact]
+		public void TheLastOpponentsQuitShowsTheGameOverScreenWhoseCloseGoesBackToTheLobby()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			using (HostProcess b = new HostProcess(server, "b", a.Store))
+			{
+				StartMatch(a, b, false);
+				int mark = a.Output.Length;
+				b.Send("click GameViewController.Quit");
+				a.WaitFor("\"GameOver\"", mark);
+				Thread.Sleep(500);
+				Assert.Equal("text=\"GeneralLeftYouWon\" active=True", Harness.Field(a.Show("AlertViewController"), "label"));
+				a.Send("click AlertViewController.Close");
+				Assert.Contains("GameOverViewController 'GameOverViewController' active=True", a.Show("GameOverViewController"));
+				a.Send("click GameOverViewController.Close true");
+				a.WaitFor("scene: OnlineOptions", mark);
 			}
 		}
 
@@ -156,7 +185,8 @@ namespace Tests
 			using (HostProcess b = new HostProcess(server, "b", a.Store))
 			{
 				StartMatch(a, b);
-				PlayTurns(a, b, 1);
+				PlayToRoundThree(a, b);
+				string before = Render(b.Map());
 				a.Stop();
 				using (HostProcess again = new HostProcess(server, a))
 				{
@@ -168,10 +198,13 @@ namespace Tests
 					again.Send("click LoginMethodViewController.RejoinMatch");
 					again.WaitFor("scene: Map");
 					Thread.Sleep(3000);
-					Assert.Equal(Render(b.Map()), Render(again.Map()));
+					Assert.Equal(before, Render(again.Map()));
+					Assert.Equal(before, Render(b.Map()));
 					// The match goes on from there on both hosts.
 					PlayTurns(again, b, 1);
 					Assert.Equal(Render(b.Map()), Render(again.Map()));
+					Assert.Equal(1, Resynchs(again));
+					Assert.Equal(0, Resynchs(b));
 				}
 			}
 		}
@@ -184,7 +217,8 @@ namespace Tests
 			using (HostProcess b = new HostProcess(server, "b", a.Store))
 			{
 				StartMatch(a, b);
-				PlayTurns(a, b, 1);
+				PlayToRoundThree(a, b);
+				string before = Render(b.Map());
 				int mark = a.Output.Length;
 				// The server stops answering: the pings go unanswered and the host reconnects.
 				server.Signal("STOP");
@@ -195,9 +229,12 @@ namespace Tests
 				a.WaitFor("\"Resynch\"", mark);
 				Thread.Sleep(3000);
 				Assert.Equal("active=False", Harness.Field(a.Show("GameViewController"), "reconnectPanel"));
-				Assert.Equal(Render(b.Map()), Render(a.Map()));
+				Assert.Equal(before, Render(a.Map()));
+				Assert.Equal(before, Render(b.Map()));
 				PlayTurns(a, b, 1);
 				Assert.Equal(Render(b.Map()), Render(a.Map()));
+				Assert.Equal(1, Resynchs(a));
+				Assert.True(Resynchs(b) <= 1);
 			}
 		}
 
@@ -212,6 +249,48 @@ namespace Tests
 				string upsell = a.Show("OnlineUpsellingController");
 				Assert.Equal("active=True", Harness.Field(upsell, "upselling"));
 				Assert.Equal("active=False", Harness.Field(a.Show("CreateRoomViewController"), "createRoomPanel"));
+			}
+		}
+
+		[Fact]
+		public void SeeingAndClosingTheRoomsListLetsQuickMatchOpenTheWaitingRoom()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			{
+				a.Login();
+				a.WaitFor("\"MatchLobbyList\"");
+				a.Send("click OnlineGameOptionsViewController.SeeRooms", "click OnlineGameOptionsViewController.CloseRooms", "click OnlineGameOptionsViewController.QuickMatch");
+				a.WaitFor("\"UpdateMatchState\"");
+				Thread.Sleep(500);
+				Assert.Equal("active=True", Harness.Field(a.Show("CreateRoomViewController"), "RoomCreated"));
+				Assert.Equal("active=False", Harness.Field(a.Show("OnlineGameOptionsViewController"), "lobbyRooms"));
+			}
+		}
+
+		[Fact]
+		public void TheSecondStartDownloadsTheServersNewerHouseAdAndItsClickOpensTheServersRedirect()
+		{
+			using (ServerProcess server = new ServerProcess())
+			using (HostProcess a = new HostProcess(server, "a"))
+			{
+				// The first start shows the ad that comes with the game, linked to AdServices' fixed address.
+				a.Send("click MainMenuViewController.MoreGames");
+				string ad = a.Show("AdServices");
+				Assert.Contains("AdServices 'Ad' active=True", ad);
+				Assert.Equal("active=False", Harness.Field(ad, "loading"));
+				a.Send("click MoreGames.OnClick");
+				a.WaitFor("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.memoquest");
+				a.Stop();
+				using (HostProcess again = new HostProcess(server, a))
+				{
+					again.Send("click MainMenuViewController.MoreGames", "wait 2", "click MoreGames.OnClick");
+					again.WaitFor("Application.OpenURL: http://127.0.0.1:" + server.Port + "/more-games");
+					byte[] png = File.ReadAllBytes(Path.Combine(a.DataDir, "AdTexture.png"));
+					Assert.Equal(640, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+				}
+				string current = new System.Net.Http.HttpClient().GetStringAsync("http://127.0.0.1:" + server.Port + "/api/Resources/HasToUpdate?gameid=4&resourceid=1&currentversion=2").Result;
+				Assert.Equal("{\"ServerResponse\":{\"result\":false}}", current);
 			}
 		}
 
@@ -272,62 +351,64 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ResynchReplaysTheFirstStateAndEveryActionToAReconnectedPlayer()
+		public void AStaleActionIsNeitherKeptNorRelayedAndResynchAnswersThePresentStateAlone()
 		{
 			using (ServerProcess server = new ServerProcess())
 			using (RawClient ann = new RawClient(server, "ann"))
+			using (RawClient ben = new RawClient(server, "ben"))
 			{
-				string game;
-				using (RawClient ben = new RawClient(server, "ben"))
-				{
-					ann.Next();
-					ben.Next();
-					ann.Send("{\"Command\":\"CreateMatchLobby\",\"GameType\":0,\"Slots\":[{\"SlotState\":0},{\"SlotState\":0}],\"Data\":{\"Slot\":0,\"Username\":\"Ann\",\"UserId\":\"ann\"}}");
-					ann.Next();
-					ann.Next();
-					ben.Send("{\"Command\":\"JoinRoom\",\"RoomId\":\"matchLobby_1\",\"Data\":{\"Slot\":1,\"Username\":\"Ben\",\"UserId\":\"ben\"}}");
-					ben.Next();
-					ben.Next();
-					ann.Next();
-					ann.Send("{\"Command\":\"StartMatch\"}");
-					string start = ann.Next();
-					Assert.Contains("\"StartMatch\"", start);
-					Assert.Equal(start, ben.Next());
-					game = Canon(MiniJsonExtensions.hashtableFromJson(start)["Game"]);
-					ann.Send("{\"Command\":\"GameMessage\",\"MatchId\":\"match_1\",\"SenderId\":\"ann\",\"ActionData\":{\"ActionId\":0,\"FromUserId\":\"ann\",\"ActionType\":\"PLACE_TROOP_ACTION\"}}");
-					Assert.Contains("\"PLACE_TROOP_ACTION\"", ben.Next());
-				}
-				// Ben's socket closed: his seat is kept while the match goes on.
-				ann.Send("{\"Command\":\"GameMessage\",\"MatchId\":\"match_1\",\"SenderId\":\"ann\",\"ActionData\":{\"ActionId\":1,\"FromUserId\":\"ann\",\"ActionType\":\"END_TURN_ACTION\"}}");
-				Thread.Sleep(300);
-				using (RawClient ben = new RawClient(server, "ben"))
-				{
-					Assert.Contains("\"match_1\"", ben.Next());
-					ben.Send("{\"Command\":\"Resynch\",\"MatchId\":\"match_1\"}");
-					string resynch = ben.Next();
-					Assert.Contains("\"Resynch\"", resynch);
-					Assert.Equal(game, Canon(MiniJsonExtensions.hashtableFromJson(resynch)["Game"]));
-					Assert.Contains("\"PLACE_TROOP_ACTION\"", ben.Next());
-					Assert.Contains("\"END_TURN_ACTION\"", ben.Next());
-				}
+				ann.Next();
+				ben.Next();
+				ann.Send("{\"Command\":\"CreateMatchLobby\",\"GameType\":0,\"Slots\":[{\"SlotState\":0},{\"SlotState\":0}],\"Data\":{\"Slot\":0,\"Username\":\"Ann\",\"UserId\":\"ann\"}}");
+				ann.Next();
+				ann.Next();
+				ben.Send("{\"Command\":\"JoinRoom\",\"RoomId\":\"matchLobby_1\",\"Data\":{\"Slot\":1,\"Username\":\"Ben\",\"UserId\":\"ben\"}}");
+				ben.Next();
+				ben.Next();
+				ann.Next();
+				ann.Send("{\"Command\":\"StartMatch\"}");
+				System.Collections.Hashtable first = (System.Collections.Hashtable)MiniJsonExtensions.hashtableFromJson(ann.Next())["Game"];
+				ben.Next();
+				int id = Convert.ToInt32(first["LastActionId"]);
+				System.Collections.Hashtable player = (System.Collections.Hashtable)((System.Collections.ArrayList)first["Players"])[0];
+				int nation = Convert.ToInt32(((System.Collections.ArrayList)player["nationsOwnedIds"])[0]);
+				string from = "\"FromUserId\":\"" + player["playerId"] + "\"";
+				string place = "{\"Command\":\"GameMessage\",\"MatchId\":\"match_1\",\"ActionData\":{\"ActionId\":" + id + "," + from + ",\"ActionType\":\"PLACE_TROOP_ACTION\",\"NationIds\":[" + nation + "],\"Troops\":[5]}}";
+				ann.Send(place);
+				Assert.Contains("\"PLACE_TROOP_ACTION\"", ben.Next());
+				// The same ActionId again is stale: the next message ben gets is the end of the turn.
+				ann.Send(place);
+				ann.Send("{\"Command\":\"GameMessage\",\"MatchId\":\"match_1\",\"ActionData\":{\"ActionId\":" + (id + 1) + "," + from + ",\"ActionType\":\"END_TURN_ACTION\"}}");
+				Assert.Contains("\"END_TURN_ACTION\"", ben.Next());
+				ben.Send("{\"Command\":\"Resynch\",\"MatchId\":\"match_1\"}");
+				System.Collections.Hashtable game = (System.Collections.Hashtable)MiniJsonExtensions.hashtableFromJson(ben.Next())["Game"];
+				Assert.Equal(id + 2, Convert.ToInt32(game["LastActionId"]));
+				Assert.Equal(6, Convert.ToInt32(((System.Collections.ArrayList)game["NationTroops"])[nation]));
+				Assert.Equal(1, Convert.ToInt32(game["ActivePlayer"]));
+				// Nothing came after it.
+				ben.Send("{\"Command\":\"Ping\"}");
+				Assert.Contains("\"Pong\"", ben.Next());
 			}
 		}
 
 		// ---- helpers ----
 
 		/// <summary>
-		/// a logs in and opens a room with QuickMatch and makes seat 1 a computer; b logs in and its
-		/// QuickMatch takes the open seat; a clicks Begin; both hosts reach the Map.
+		/// a logs in and opens a room with QuickMatch and makes seat 1 a computer (unless bot is false);
+		/// b logs in and its QuickMatch takes the open seat; a clicks Begin; both hosts reach the Map.
 		/// </summary>
-		static void StartMatch(HostProcess a, HostProcess b)
+		static void StartMatch(HostProcess a, HostProcess b, bool bot = true)
 		{
 			a.Login();
 			b.Login();
 			a.WaitFor("\"MatchLobbyList\"");
 			a.Send("click OnlineGameOptionsViewController.QuickMatch");
 			a.WaitFor("\"UpdateMatchState\"");
-			a.Send("click RoomParticipant#1.click");
-			a.WaitFor("\"SlotState\":2");
+			if (bot)
+			{
+				a.Send("click RoomParticipant#1.click");
+				a.WaitFor("\"SlotState\":2");
+			}
 			// b's room list is polled once a second: the second one from now shows the computer seat.
 			int mark = b.Output.Length;
 			b.WaitFor("matchLobby_1", mark);
@@ -350,6 +431,57 @@ namespace Tests
 				PlayTurn(i % 2 == 0 ? a : b);
 			Assert.True(Sum(a.Map(), n => true) >= 50 + 3 * 8);
 			Thread.Sleep(1500);
+		}
+
+		/// <summary>
+		/// The reinforcement rounds, then round 2: each host, on its turn, attacks from its strongest
+		/// nation that has an enemy beside it, ends the phases and closes the card it took, if any.
+		/// </summary>
+		static void PlayToRoundThree(HostProcess a, HostProcess b)
+		{
+			PlayReinforcementRounds(a, b);
+			for (int i = 0; i < 20 && Harness.Field(a.Show("Game"), "roundNumber") == "2"; i++)
+			{
+				foreach (HostProcess h in new[] { a, b })
+				{
+					if (!Tool(h).StartsWith("AttackNationTool"))
+						continue;
+					Dictionary<int, Tuple<string, int>> map = h.Map();
+					int from = -1, to = -1;
+					foreach (KeyValuePair<int, Tuple<string, int>> n in map)
+					{
+						foreach (int c in Connections(n.Key))
+						{
+							if (n.Value.Item1 == h.UserId && map[c].Item1 != h.UserId && n.Value.Item2 > (from < 0 ? 1 : map[from].Item2))
+							{
+								from = n.Key;
+								to = c;
+							}
+						}
+					}
+					h.Send("tap " + from, "tap " + to, "click GameViewController.doAction", "click GameViewController.doAction", "click GameViewController.doAction", "wait 0.5");
+					if (Tool(h).StartsWith("MoveTroopTool"))
+						h.Send("click GameViewController.EndPhase");
+					h.Send("click GameViewController.EndPhase", "click GameViewController.EndPhase", "wait 1");
+					if (Harness.Field(h.Show("SingleCardViewController"), "singleCardPanel") == "active=True")
+						h.Send("click SingleCardViewController.Close");
+					Thread.Sleep(2500);
+				}
+			}
+			Assert.Equal("3", Harness.Field(a.Show("Game"), "roundNumber"));
+			Assert.Contains("\"ATTACK_ACTION\"", a.Output);
+		}
+
+		/// <summary>The tool of the host's player on its turn ("null" when it is not its turn).</summary>
+		static string Tool(HostProcess h)
+		{
+			return Harness.Field(h.Show("GameViewController"), "playerTool");
+		}
+
+		/// <summary>How many Resynch answers the host received.</summary>
+		static int Resynchs(HostProcess h)
+		{
+			return Regex.Matches(h.Output, "^>>>>>> .*\"Command\":\"Resynch\"", RegexOptions.Multiline).Count;
 		}
 
 		static void PlayTurns(HostProcess a, HostProcess b, int rounds)
@@ -392,32 +524,6 @@ namespace Tests
 			for (int i = 0; i < map.Count; i++)
 				text.Append(i + ":" + map[i].Item1 + ":" + map[i].Item2 + " ");
 			return text.ToString();
-		}
-
-		/// <summary>A JSON value written with its keys sorted, to compare two parses of it.</summary>
-		static string Canon(object value)
-		{
-			System.Collections.Hashtable table = value as System.Collections.Hashtable;
-			if (table != null)
-			{
-				List<string> keys = new List<string>();
-				foreach (object k in table.Keys)
-					keys.Add(k.ToString());
-				keys.Sort(StringComparer.Ordinal);
-				StringBuilder text = new StringBuilder("{");
-				foreach (string k in keys)
-					text.Append(k).Append(':').Append(Canon(table[k])).Append(',');
-				return text.Append('}').ToString();
-			}
-			System.Collections.ArrayList list = value as System.Collections.ArrayList;
-			if (list != null)
-			{
-				StringBuilder text = new StringBuilder("[");
-				foreach (object item in list)
-					text.Append(Canon(item)).Append(',');
-				return text.Append(']').ToString();
-			}
-			return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		static List<int> Connections(int nationId)

@@ -140,16 +140,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheHouseAdShowsAndItsClickOpensTheRedirectUrl()
-		{
-			string o = Harness.RunOnce("Menu", "click MainMenuViewController.MoreGames", "show AdServices", "click MoreGames.OnClick");
-			string ad = Harness.After(o, "show AdServices");
-			Assert.Contains("AdServices 'Ad' active=True", ad);
-			Assert.Equal("active=False", Harness.Field(ad, "loading"));
-			Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.memoquest", Harness.After(o, "click MoreGames.OnClick"));
-		}
-
-		[Fact]
 		public void BalancerUnreachableEndsInConnectionFailed()
 		{
 			string o = Harness.RunOnce("Menu",

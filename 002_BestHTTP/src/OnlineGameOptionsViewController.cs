@@ -259,6 +259,7 @@ public class OnlineGameOptionsViewController : MonoBehaviour {
 	}
 
 	public void CloseRooms() {
+		waitingForMainLobby = false;
 		mainPanel.SetActive (true);
 		lobbyRooms.SetActive (false);
 	}

@@ -31,6 +31,9 @@ namespace StandInServer
 		readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
 		int lobbyCount;
 		int matchCount;
+		// The house ad's version on this server: a client holding an older one downloads AD_IMAGE.
+		const int AD_VERSION = 2;
+		const string AD_IMAGE = "/ads/house-ad.png";
 
 		public Server(string clientVersion)
 		{
@@ -163,7 +166,7 @@ namespace StandInServer
 			string body;
 			if (method == "CONNECT")
 			{
-				await WriteRaw(stream, 502, "text/plain", "no tunnel");
+				await WriteRaw(stream, 502, "text/plain", Encoding.UTF8.GetBytes("no tunnel"));
 				return;
 			}
 			if (path == "/serverIP")
@@ -173,25 +176,32 @@ namespace StandInServer
 			else if (path == "/api/Resources/HasToUpdate")
 			{
 				contentType = "application/json";
-				body = "{\"ServerResponse\":{\"result\":false}}";
+				int version;
+				body = int.TryParse(QueryValue(query, "currentversion"), out version) && version < AD_VERSION
+					? "{\"ServerResponse\":{\"result\":true,\"version\":" + AD_VERSION + ",\"imageUrl\":\"http://127.0.0.1:" + Port + AD_IMAGE + "\"}}"
+					: "{\"ServerResponse\":{\"result\":false}}";
+			}
+			else if (path == AD_IMAGE)
+			{
+				await WriteRaw(stream, 200, "image/png", new UnityEngine.Texture2D(640, 360).EncodeToPNG());
+				return;
 			}
 			else if (path == "/api/Resources/GetRedirect")
 			{
 				contentType = "application/json";
-				body = "{\"ServerResponse\":{\"redirectUrl\":\"https://play.google.com/store/apps/details?id=com.example.memoquest\"}}";
+				body = "{\"ServerResponse\":{\"redirectUrl\":\"http://127.0.0.1:" + Port + "/more-games\"}}";
 			}
 			else
 			{
 				contentType = "text/html";
 				body = "<html itemscope itemtype=\"http://schema.org/WebPage\"><head><title>Stand-in</title></head><body>Stand-in page.</body></html>";
 			}
-			await WriteRaw(stream, 200, contentType, body);
+			await WriteRaw(stream, 200, contentType + "; charset=utf-8", Encoding.UTF8.GetBytes(body));
 		}
 
-		static async Task WriteRaw(Stream stream, int status, string contentType, string body)
+		static async Task WriteRaw(Stream stream, int status, string contentType, byte[] bytes)
 		{
-			byte[] bytes = Encoding.UTF8.GetBytes(body);
-			string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : " Bad Gateway") + "\r\nContent-Type: " + contentType + "; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n";
+			string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : " Bad Gateway") + "\r\nContent-Type: " + contentType + "\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n";
 			byte[] headBytes = Encoding.ASCII.GetBytes(head);
 			await stream.WriteAsync(headBytes, 0, headBytes.Length);
 			await stream.WriteAsync(bytes, 0, bytes.Length);
@@ -381,7 +391,8 @@ namespace StandInServer
 		/// <summary>
 		/// Takes the client out of its room. Leaving a lobby frees its seat (and closes the lobby when
 		/// it was the creator's or nobody is left); leaving a running match gives the seat up and tells
-		/// the others, unless the socket only closed, which keeps the seat for a rejoin.
+		/// the others (logged, as the match's copy must know it too), unless the socket only closed,
+		/// which keeps the seat for a rejoin. The one player left wins; else the quitter's turn ends.
 		/// </summary>
 		void Leave(Client client, bool socketClosed)
 		{
@@ -408,12 +419,28 @@ namespace StandInServer
 			{
 				if (!room.Seated.Remove(client.UserId))
 					return;
+				string quit = new Hashtable { { "Command", "PlayerQuit" }, { "Player", client.UserId } }.toJson();
+				room.Log.Add(quit);
 				foreach (Client other in room.Members)
-					other.Send(new Hashtable { { "Command", "PlayerQuit" }, { "Player", client.UserId } });
+					other.SendText(quit);
 				if (room.Seated.Count == 0)
 					rooms.Remove(room.Id);
-				else if (client.UserId == room.ControllerId)
-					HandBotsTo(room, room.Seated[0]);
+				else if (room.Seated.Count + room.Bots.Count == 1)
+				{
+					foreach (Client other in room.Members)
+						other.Send(new Hashtable { { "Command", "GameOver" }, { "Winner", room.Seated[0] }, { "Loser", client.UserId }, { "LostReason", (int)LostReason.LOST_REASON_DISCONNECT }, { "GameOverPoints", new Hashtable { { "PlayerPointsArray", new ArrayList() } } } });
+				}
+				else
+				{
+					if (client.UserId == room.ControllerId)
+						HandBotsTo(room, room.Seated[0]);
+					if (room.Order[room.Active] == client.UserId)
+					{
+						Hashtable end = new Hashtable { { "Command", "GameMessage" }, { "MatchId", room.Id }, { "SenderId", client.UserId },
+							{ "ActionData", new Hashtable { { "ActionId", room.NextActionId }, { "FromUserId", client.UserId }, { "ActionType", "END_TURN_ACTION" } } } };
+						GameMessage(null, end, end.toJson());
+					}
+				}
 			}
 		}
 
@@ -503,6 +530,7 @@ namespace StandInServer
 				match.Order.Add(player["playerId"] as string);
 			match.Active = Convert.ToInt32(match.Game["ActivePlayer"]);
 			match.RoundFirst = Convert.ToInt32(match.Game["RoundFirstPlayer"]);
+			match.NextActionId = Convert.ToInt32(match.Game["LastActionId"]);
 			rooms.Remove(lobby.Id);
 			rooms[match.Id] = match;
 			foreach (Client member in lobby.Members.ToArray())
@@ -533,16 +561,17 @@ namespace StandInServer
 		void GameMessage(Client client, Hashtable ht, string text)
 		{
 			Room match;
-			if (!rooms.TryGetValue(ht["MatchId"] as string ?? string.Empty, out match) || match.Kind != RoomKind.Match)
+			Hashtable action = ht["ActionData"] as Hashtable;
+			if (!rooms.TryGetValue(ht["MatchId"] as string ?? string.Empty, out match) || match.Kind != RoomKind.Match || action == null || Convert.ToInt32(action["ActionId"]) != match.NextActionId)
 				return;
+			match.NextActionId++;
 			match.Log.Add(text);
 			foreach (Client member in match.Members)
 			{
 				if (member != client)
 					member.SendText(text);
 			}
-			Hashtable action = ht["ActionData"] as Hashtable;
-			if (action != null && match.Order.Contains(action["FromUserId"] as string))
+			if (match.Order.Contains(action["FromUserId"] as string))
 			{
 				match.Active = match.Order.IndexOf(action["FromUserId"] as string);
 				if ((action["ActionType"] as string) == "END_TURN_ACTION")
@@ -566,9 +595,7 @@ namespace StandInServer
 				Leave(client, false);
 				Join(client, match);
 			}
-			client.Send(new Hashtable { { "Command", "Resynch" }, { "MatchId", match.Id }, { "Game", match.Game } });
-			foreach (string logged in match.Log)
-				client.SendText(logged);
+			client.Send(new Hashtable { { "Command", "Resynch" }, { "MatchId", match.Id }, { "Game", PresentState.Replay(match.Id, match.Game, match.Log) } });
 			HandBotsTo(match, match.ControllerId);
 		}
 	}
@@ -597,7 +624,10 @@ namespace StandInServer
 		public readonly List<string> Seated = new List<string>();
 		public readonly List<string> Bots = new List<string>();
 		public string ControllerId;
+		// The GameMessages relayed (each with the ActionId after the one before, from the first
+		// state's LastActionId) and the PlayerQuits, in order.
 		public readonly List<string> Log = new List<string>();
+		public int NextActionId;
 		// The seats in turn order, whose turn it is and who opened the round, followed from the
 		// END_TURN_ACTIONs relayed as Game.NextTurn moves them; a seat given up counts as lost.
 		public readonly List<string> Order = new List<string>();
