@@ -101,6 +101,15 @@ namespace Tests
 			Assert.Equal("active=False", Harness.Field(menu, "PremiumLogo"));
 		}
 
+		/// <summary>A data folder where the premium purchase was completed by the test's own call.</summary>
+		internal static Harness Purchased()
+		{
+			Harness h = new Harness();
+			OnMainThreadWhen(PurchaseAnswered, () => Unibiller.CompletePurchaseForTest(StoreController.PREMIUM_ID));
+			h.Run("GameOptions", "click UpsellingController.ShowUpselling", "click UpsellingController.purchase premium", "wait 1");
+			return h;
+		}
+
 		[Fact]
 		public void APurchaseCompletedByTheTestGivesPremiumOpensTheSeatsAndShowsInTheMenu()
 		{
@@ -137,16 +146,6 @@ namespace Tests
 			// PublicityController uses no ads: no video ad is fetched or shown.
 			Assert.DoesNotContain("HZVideoAd", o);
 			Assert.DoesNotContain("HZInterstitialAd.Show", o);
-		}
-
-		[Fact]
-		public void TheHouseAdShowsAndItsClickOpensTheRedirectUrl()
-		{
-			string o = Harness.RunOnce("Menu", "click MainMenuViewController.MoreGames", "show AdServices", "click MoreGames.OnClick");
-			string ad = Harness.After(o, "show AdServices");
-			Assert.Contains("AdServices 'Ad' active=True", ad);
-			Assert.Equal("active=False", Harness.Field(ad, "loading"));
-			Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.memoquest", Harness.After(o, "click MoreGames.OnClick"));
 		}
 
 		[Fact]

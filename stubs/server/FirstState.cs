@@ -58,6 +58,8 @@ namespace StandInServer
 			game.Players = shuffled;
 			game.GameType = (GameType)gameType;
 			game.InitialTroopCountPerNation = 1;
+			// A match counts its actions from 0, as Game.StartGame does (an earlier replay moved the count).
+			ActionFactory.Instance.lastActionId = 0;
 
 			if (game.GameType == GameType.OBJECTIVE_GAME_TYPE)
 			{
