@@ -16,7 +16,8 @@ namespace Example
 	/// The typed commands (a user's hands and eyes):
 	///   click Type[#n].Method [arg]   calls what a button would: the public method on the active object of that type
 	///                                 (the n-th, from 0, when there are several; an inactive one if none is active);
-	///                                 through the button wired to it, if any; never a purchase answer or under a cover
+	///                                 through a shown, interactable button wired to it, if any; never a purchase answer
+	///                                 or under a cover
 	///   type Type[#n].field text      types into that field: InputField text, Slider value, Toggle isOn; not under a cover
 	///   tap nationId                  mouse down and up on that nation
 	///   key KeyCode                   presses a key for one frame
@@ -243,9 +244,11 @@ namespace Example
 			List<Kit.Wire> wires = Kit.WiresTo(c, method);
 			if (wires.Count > 0)
 			{
-				Kit.Wire w = wires.Find(x => x.args.SequenceEqual(args));
-				if (w == null)
+				wires = wires.FindAll(x => x.args.SequenceEqual(args));
+				if (wires.Count == 0)
 					throw new CommandException("no button runs " + method + " " + arg);
+				Kit.Wire w = wires.Find(x => x.button.gameObject.activeInHierarchy && x.button.interactable && x.button.enabled)
+					?? wires.Find(x => x.button.gameObject.activeInHierarchy) ?? wires[0];
 				if (!w.button.gameObject.activeInHierarchy)
 					throw new CommandException("button '" + w.button.name + "' is not shown: nothing to press");
 				if (!w.button.interactable || !w.button.enabled)

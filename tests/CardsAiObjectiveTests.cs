@@ -112,7 +112,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void IssueSevenThreeCardsOfOneTypeAreExchangedForThreeTroopsAndLeaveTheHand()
+		public void ThreeCardsOfOneTypeAreExchangedForThreeTroopsAndLeaveTheHand()
 		{
 			using (Harness h = new Harness())
 			{
@@ -151,7 +151,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void IssueSevenAConquestGivesACardAtTheEndOfTheTurnAndItsOwnNationGetsThreeTroops()
+		public void AConquestGivesACardAtTheEndOfTheTurnAndItsOwnNationGetsThreeTroops()
 		{
 			using (Harness h = new Harness())
 			{
@@ -300,7 +300,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void IssueEightTheComputerTakesWholeTurns()
+		public void TheComputerTakesWholeTurns()
 		{
 			string o = Harness.RunOnce("GameOptions", PassiveHuman(5));
 			Assert.DoesNotContain("Exception:", o);
@@ -339,7 +339,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void IssueNineSecretObjectivesNeedFourSeatsWhichAFreePlayerHasAndOpenWithTheObjective()
+		public void SecretObjectivesNeedFourSeatsWhichAFreePlayerHasAndOpenWithTheObjective()
 		{
 			string o = Harness.RunOnce("GameOptions",
 				"click OfflineGameOptionsViewController.SetGameType 1",

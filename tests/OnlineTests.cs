@@ -271,6 +271,12 @@ namespace Tests
 				Thread.Sleep(500);
 				Assert.Equal("active=True", Harness.Field(a.Show("CreateRoomViewController"), "RoomCreated"));
 				Assert.Equal("active=False", Harness.Field(a.Show("OnlineGameOptionsViewController"), "lobbyRooms"));
+				// The waiting room's back button leaves the room: the main panel shows again.
+				int mark = a.Output.Length;
+				a.Send("click CreateRoomViewController.Previous");
+				a.WaitFor("\nleavingAutomatchLobby\n", mark);
+				Assert.Equal("active=False", Harness.Field(a.Show("CreateRoomViewController"), "RoomCreated"));
+				Assert.Equal("active=True", Harness.Field(a.Show("OnlineGameOptionsViewController"), "mainPanel"));
 			}
 		}
 

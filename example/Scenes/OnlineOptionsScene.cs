@@ -49,6 +49,7 @@ namespace Example
 			create.singleRoom = Room(Kit.Obj("SingleRoom", online.roomCreatedPanel));
 			create.beginButton = Kit.New<Button>("Begin", online.roomCreatedPanel);
 			Kit.OnClick(create.beginButton, create, "Begin");
+			Kit.OnClick(Kit.New<Button>("Back", online.roomCreatedPanel), create, "Previous");
 			create.spinner = Kit.Obj("Spinner", online.roomCreatedPanel, false);
 			create.onlineUpsellingController = Upselling.Build<OnlineUpsellingController>(canvas);
 
