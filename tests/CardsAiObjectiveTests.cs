@@ -151,6 +151,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PlacingEveryReinforcementLeavesThePoolAtZero()
+		{
+			using (Harness h = new Harness())
+			{
+				// The human holds Sweden alone (no continent) with 3 troops to place.
+				Hashtable game = SavedMatch(h);
+				int human = Seat(game, PlayerType.HUMAN_PLAYER_TYPE), cpu = Seat(game, PlayerType.CPU_PLAYER_TYPE);
+				Position(game, id => id == 49 ? human : cpu, id => 2, human, PlayerPhase.REINFORCEMENTS);
+				Player(game, PlayerType.HUMAN_PLAYER_TYPE)["reinforcements"] = 3;
+				Save(h, game);
+				h.Run("Menu", "click MainMenuViewController.PlayOffline", "wait 0.3", "tap 49",
+					"click GameViewController.AddTroop", "click GameViewController.AddTroop", "click GameViewController.AddTroop",
+					"click GameViewController.Ok", "wait 0.3");
+				Hashtable player = Player(Saved(h), PlayerType.HUMAN_PLAYER_TYPE);
+				Assert.Equal(((int)PlayerPhase.ATTACK).ToString(), player["phase"].ToString());
+				Assert.Equal("0", player["reinforcements"].ToString());
+			}
+		}
+
+		[Fact]
 		public void AConquestGivesACardAtTheEndOfTheTurnAndItsOwnNationGetsThreeTroops()
 		{
 			using (Harness h = new Harness())
@@ -448,6 +468,25 @@ namespace Tests
 				Hashtable saved = Saved(h);
 				Assert.Equal("False", Player(saved, PlayerType.HUMAN_PLAYER_TYPE)["lost"].ToString());
 				Assert.Equal(((int)LostReason.LOST_REASON_OTHER_PLAYER_OBJECTIVE_ACHIEVED).ToString(), Player(saved, PlayerType.CPU_PLAYER_TYPE)["lostReason"].ToString());
+			}
+		}
+
+		[Fact]
+		public void EqualTroopTotalsShareARankOnTheGameOverScreen()
+		{
+			using (Harness h = new Harness())
+			{
+				// The common objective met with 30 nations of 2 troops; the computer's 20 nations hold 3 each.
+				Hashtable game = ObjectivePosition(h, PlayerPhase.FORTIFY);
+				int human = Seat(game, PlayerType.HUMAN_PLAYER_TYPE), cpu = Seat(game, PlayerType.CPU_PLAYER_TYPE);
+				Func<int, bool> humans = id => id >= 16 && id <= 48 && id != 41 && id != 42 && id != 43;
+				Position(game, id => humans(id) ? human : cpu, id => humans(id) ? 2 : 3, human, PlayerPhase.FORTIFY);
+				Save(h, game);
+				string o = h.Run("Menu", "click MainMenuViewController.PlayOffline", "wait 0.3",
+					"click GameViewController.EndPhase", "wait 0.5", "click AlertViewController.Close", "wait 0.3",
+					"show GameOverCell#0", "show GameOverCell#1");
+				Assert.StartsWith("text=\"1\"", Harness.Field(Shown(o, "show GameOverCell#0"), "position"));
+				Assert.StartsWith("text=\"1\"", Harness.Field(Shown(o, "show GameOverCell#1"), "position"));
 			}
 		}
 	}

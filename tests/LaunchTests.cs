@@ -57,6 +57,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AChineseSystemLooksForItsImagesUnderTheChinesePrefix()
+		{
+			using (Harness h = new Harness())
+			{
+				h.Settings["GAME_LANGUAGE"] = "ChineseSimplified";
+				string o = h.Run("GameOptions", "show Localization");
+				Assert.Equal("\"CH\"", Harness.Field(Harness.After(o, "show Localization"), "languagePrefix"));
+			}
+		}
+
+		[Fact]
 		public void PlayOpensTheModePopup()
 		{
 			string o = Harness.RunOnce("Menu", "click MainMenuViewController.Play", "show MainMenuViewController");

@@ -307,6 +307,67 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AHouseAdImageThatFailsToDownloadLeavesTheSavedAdAndItsVersion()
+		{
+			// An ad server that always offers the next version, whose image only version 2 has (640 wide).
+			System.Net.Sockets.TcpListener ads = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			ads.Start();
+			int port = ((System.Net.IPEndPoint)ads.LocalEndpoint).Port;
+			List<string> versions = new List<string>();
+			new Thread(() => {
+				while (true)
+				{
+					System.Net.Sockets.TcpClient client;
+					try { client = ads.AcceptTcpClient(); }
+					catch (Exception) { return; }
+					using (client)
+					{
+						StreamReader reader = new StreamReader(client.GetStream());
+						string target = reader.ReadLine().Split(' ')[1];
+						while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+						Match update = Regex.Match(target, @"HasToUpdate\?.*currentversion=(\d+)");
+						byte[] body = null;
+						if (update.Success)
+						{
+							lock (versions) versions.Add(update.Groups[1].Value);
+							int next = int.Parse(update.Groups[1].Value) + 1;
+							body = Encoding.UTF8.GetBytes("{\"ServerResponse\":{\"result\":true,\"version\":" + next + ",\"imageUrl\":\"http://127.0.0.1:" + port + "/ad" + next + ".png\"}}");
+						}
+						else if (target.EndsWith("/ad2.png"))
+							body = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 2, 128, 0, 0, 1, 224, 8, 6, 0, 0, 0 };
+						else if (target.Contains("GetRedirect"))
+							body = Encoding.UTF8.GetBytes("{\"ServerResponse\":{\"redirectUrl\":\"http://127.0.0.1:" + port + "/more-games\"}}");
+						byte[] head = Encoding.ASCII.GetBytes((body == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") + "\r\nContent-Length: " + (body ?? new byte[0]).Length + "\r\nConnection: close\r\n\r\n");
+						client.GetStream().Write(head, 0, head.Length);
+						client.GetStream().Write(body ?? new byte[0], 0, (body ?? new byte[0]).Length);
+					}
+				}
+			}) { IsBackground = true }.Start();
+
+			HostProcess host = null;
+			try
+			{
+				// Four starts: the first saves the game's own ad, the second downloads version 2, the
+				// third's download fails, and the fourth asks again for what the third did not get.
+				for (int start = 0; start < 4; start++)
+				{
+					host = new HostProcess(port, "ads", host == null ? null : host.Store, host == null ? null : host.DataDir);
+					host.Send("click MainMenuViewController.MoreGames", "wait 2");
+					host.Stop();
+				}
+				Assert.Equal(new[] { "1", "2", "2" }, versions);
+				byte[] png = File.ReadAllBytes(Path.Combine(host.DataDir, "AdTexture.png"));
+				Assert.Equal(640, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+			}
+			finally
+			{
+				ads.Stop();
+				if (host != null)
+					host.Dispose();
+			}
+		}
+
+		[Fact]
 		public void AFailedConnectionYieldsConnectFailed()
 		{
 			UnityEngine.Host.Reset();
@@ -660,14 +721,20 @@ namespace Tests
 			public readonly string DataDir;
 			public readonly string Store;
 			public string UserId { get { return Name + "@example.com"; } }
-			readonly ServerProcess server;
+			readonly int proxyPort;
 			Process process;
 			readonly StringBuilder output = new StringBuilder();
 
 			/// <summary>A new player; dataDir, when given, is a data folder that an earlier run left.</summary>
 			public HostProcess(ServerProcess server, string name, string store = null, string dataDir = null)
+				: this(server.Port, name, store, dataDir)
 			{
-				this.server = server;
+			}
+
+			/// <summary>A new player whose http:// requests go to the server listening on proxyPort.</summary>
+			public HostProcess(int proxyPort, string name, string store = null, string dataDir = null)
+			{
+				this.proxyPort = proxyPort;
 				Name = name;
 				DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "online-tests-" + name + "-" + Guid.NewGuid().ToString("N"));
 				Directory.CreateDirectory(DataDir);
@@ -678,7 +745,7 @@ namespace Tests
 			/// <summary>The same player started again (same data folder and account store).</summary>
 			public HostProcess(ServerProcess server, HostProcess before)
 			{
-				this.server = server;
+				proxyPort = server.Port;
 				Name = before.Name;
 				DataDir = before.DataDir;
 				Store = before.Store;
@@ -692,7 +759,7 @@ namespace Tests
 				start.ArgumentList.Add("Menu");
 				start.Environment["GAME_DATA_DIR"] = DataDir;
 				start.Environment["APP42_STORE"] = Store;
-				start.Environment["http_proxy"] = "http://127.0.0.1:" + server.Port;
+				start.Environment["http_proxy"] = "http://127.0.0.1:" + proxyPort;
 				start.Environment["no_proxy"] = "127.0.0.1,localhost";
 				process = Process.Start(start);
 				process.OutputDataReceived += (s, e) => { lock (output) output.Append(e.Data).Append('\n'); };

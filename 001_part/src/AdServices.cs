@@ -11,6 +11,7 @@ public class AdServices : MonoBehaviour
     bool _hasToUpdate;
     string _downloadURL;
     string _redirectURL;
+    int _newVersion;
 
     [NonSerialized]
     public bool allreadyLoaded = false;
@@ -89,7 +90,7 @@ public class AdServices : MonoBehaviour
         _redirectURL += "&resourceid=";
         _redirectURL += PlayerPrefs.GetInt("AdIdTexture").ToString();
         _redirectURL += "&platform=";
-        _redirectURL += AdPlatform.Android.ToString();
+        _redirectURL += platform.ToString();
 
         PlayerPrefs.SetInt("TimesInitialized", PlayerPrefs.GetInt("TimesInitialized") + 1);
 
@@ -129,7 +130,7 @@ public class AdServices : MonoBehaviour
             if (needToUpdate)
             {
                 _downloadURL = (string)response["imageUrl"];
-                PlayerPrefs.SetInt("AdIdVersion", response["version"].AsInt);
+                _newVersion = response["version"].AsInt;
                 StartCoroutine(CheckDownload(_downloadURL));
             }
             else
@@ -145,11 +146,17 @@ public class AdServices : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 
-		if(www.isDone)
+		if(www.isDone && string.IsNullOrEmpty(www.error))
 		{
+			PlayerPrefs.SetInt("AdIdVersion", _newVersion);
 			SaveImage(www.texture);
 			SetImage(www.texture);
 			StartCoroutine(GetRedirectURL(_redirectURL));
+		}
+		else
+		{
+			SetRedirectUrl();
+			LoadLocalImage();
 		}
 	}
 

@@ -51,6 +51,9 @@ public class AlertViewController : MonoBehaviour
         }
         alertObject.SetActive(true);
         label.text = message;
+        // The icon shows and the victory image hides unless sprite code 1 swaps them.
+        icon.gameObject.SetActive(true);
+        victory.gameObject.SetActive(false);
         switch (sprite)
         {
             // Sprite code 1 swaps the icon for the victory image, 2 uses the lost sprite, and any

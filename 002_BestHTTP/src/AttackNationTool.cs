@@ -221,8 +221,10 @@ public class AttackNationTool : LocalPlayerTool {
 
 
 			gameViewController.AttackToCountryRing.color = Color.white;
-			foreach(UnityEngine.UI.Image attackToCountryColorImg in gameViewController.AttackToCountryColorImgs){
-				attackToCountryColorImg.color = ColorManager.getColor(nationToAttack.Owner.colorId);			
+			if(nationToAttack.Owner != null){
+				foreach(UnityEngine.UI.Image attackToCountryColorImg in gameViewController.AttackToCountryColorImgs){
+					attackToCountryColorImg.color = ColorManager.getColor(nationToAttack.Owner.colorId);			
+				}
 			}
             gameViewController.attackButton.gameObject.SetActive(true);
 			if(targetNationsGlows.Count != 0){

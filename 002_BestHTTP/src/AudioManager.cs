@@ -240,6 +240,7 @@ public class AudioManager : MonoBehaviour
             {
                 Destroy(this.gameObject);
                 Debug.LogError("There is already another instance of audio manager.");
+                return;
             }
         }
         // Sources are built before any scene audio is activated, because activation looks them up
@@ -258,6 +259,8 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     private void OnLevelWasLoaded(int level)
     {
+        // A duplicate waiting for its destruction built no sources.
+        if (this != _instance) return;
         ActivateSceneLoadedAudios(level);
         previousLoadedScene = level;
     }

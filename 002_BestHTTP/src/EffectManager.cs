@@ -32,6 +32,8 @@ public class EffectManager : MonoBehaviour {
   protected Dictionary<string, Effect> _effects;
   private bool _iterate;
   private int startIterationIndex;
+  private bool _started;
+  private int _effectsAdded;
   //***************************************************************
   //Unity functions
   //***************************************************************
@@ -55,6 +57,8 @@ public class EffectManager : MonoBehaviour {
     foreach (var effect in _effects) {
       effect.Value.EffectStart();
     }
+    // Effects added from now on start as they are added.
+    _started = true;
   }
 
   void FixedUpdate () {
@@ -62,7 +66,10 @@ public class EffectManager : MonoBehaviour {
       // set mid-loop, iteration stops and resumes from the saved index on the next step.
       for (int i = (_effects.Count <= startIterationIndex ? 0 : startIterationIndex); i < _effects.Count; i++) {
         if (_iterate) {
-          _effects.ToArray()[i].Value.InnerEffectUpdate(Time.fixedDeltaTime);
+          Effect effect = _effects.ToArray()[i].Value;
+          effect.InnerEffectUpdate(Time.fixedDeltaTime);
+          // An effect that finished removed itself: the next one now stands at index i.
+          if (!_effects.ContainsValue(effect)) i--;
         } else {
           startIterationIndex = i;
           break;
@@ -78,9 +85,9 @@ public class EffectManager : MonoBehaviour {
   //Public functions
   //***************************************************************
   public Effect AddEffect(Effect effect) {
-    // The generated key uses the current count. Example: with 3 effects it is "3-FadeEffect", and
-    // an existing entry with that key is replaced.
-    effect.key = _effects.Count.ToString() + "-" + effect.GetType().ToString();
+    // The generated key uses the number of effects added so far, so it never matches a live one.
+    // Example: after 3 effects it is "3-FadeEffect".
+    effect.key = (_effectsAdded++).ToString() + "-" + effect.GetType().ToString();
     return AddEffect(effect.key, effect);
   }
 
@@ -94,6 +101,7 @@ public class EffectManager : MonoBehaviour {
     }else {
       _effects.Add(key, effect);
     }
+    if (_started) effect.EffectStart();
     _iterate = true;
     return effect;
   }

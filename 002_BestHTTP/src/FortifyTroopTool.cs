@@ -78,7 +78,8 @@ public class FortifyTroopTool : LocalPlayerTool {
 		ToNation = null;
         EffectManager.instance.RemoveEffect(TRANSLATE_EFFECT_KEY, true);
         EffectManager.instance.RemoveEffect(WIDEN_EFFECT_KEY, true);
-        EffectManager.instance.RemoveEffect(FADE_EFFECT_KEY, true);
+        for (int i = 0; i < gameViewController.RegroupConectors.Length; i++)
+            EffectManager.instance.RemoveEffect(FADE_EFFECT_KEY + i, true);
         UpdateUserInterface();
 	}
     
@@ -138,7 +139,8 @@ public class FortifyTroopTool : LocalPlayerTool {
 
         EffectManager.instance.RemoveEffect(TRANSLATE_EFFECT_KEY, true);
         EffectManager.instance.RemoveEffect(WIDEN_EFFECT_KEY, true);
-        EffectManager.instance.RemoveEffect(FADE_EFFECT_KEY, true);
+        for (int i = 0; i < gameViewController.RegroupConectors.Length; i++)
+            EffectManager.instance.RemoveEffect(FADE_EFFECT_KEY + i, true);
 		}
 		
 		else if(nation.Owner == localPlayer) 
@@ -365,11 +367,15 @@ public class FortifyTroopTool : LocalPlayerTool {
 				
 				if(remainingTroops < 1)
 				{
-					// If the source would drop below one troop, troops are sent back from the
-					// target; at -1 remaining, two go back.
+					// If the source would drop below one troop, moves to the target are undone;
+					// at -1 remaining, two are.
 					for(int i = 0; i < -remainingTroops + 1; i++)
 					{
-						TransferTroop(toNation, selectedNation);
+						RemoveTroop(selectedNation, toNation);
+						TextMesh sourceNationTroops = selectedNation.gameObject.GetComponentInChildren<TextMesh>();
+						sourceNationTroops.text = (int.Parse(sourceNationTroops.text) + 1).ToString();
+						TextMesh destinationNationTroops = toNation.gameObject.GetComponentInChildren<TextMesh>();
+						destinationNationTroops.text = (int.Parse(destinationNationTroops.text) - 1).ToString();
 					}
 				}
 			}

@@ -39,23 +39,23 @@ public class GameOverViewController : MonoBehaviour
 		foreach (GameObject playerCell in playerCells) {
 			Destroy (playerCell);
 		}
+		playerCells.Clear ();
 
 		// Rank goes up only when a player's troop total differs from the one before, so equal
-		// neighbours share a rank. Totals 10, 10, 4 give ranks 1, 1, 2; a first player with 0
-		// troops does not advance the rank.
+		// neighbours share a rank. Totals 10, 10, 4 give ranks 1, 1, 2.
 		List<Player> list = OrderByPosition (Game.Instance.Players);
 
-		int position = 1;
-		int lastScore = 0;
+		int position = 0;
+		int lastScore = -1;
 		foreach (Player p in list) {
+			int currentScore = p.GetTotalNumberOfTroops();
+			if (lastScore != currentScore) position++;
+			lastScore = currentScore;
 			GameObject playerCell = (GameObject)Instantiate (PlayerCellPrefab);
 			playerCell.transform.SetParent (Content.transform);
 			playerCell.GetComponent<GameOverCell> ().Init (p, position);
 			playerCell.transform.localScale = new Vector3 (1, 1, 1);
 			playerCells.Add (playerCell);
-			int currentScore = p.GetTotalNumberOfTroops();
-			if (lastScore != currentScore) position++;
-			lastScore = currentScore;
 		}
 
 		Player player = null;
@@ -88,6 +88,7 @@ public class GameOverViewController : MonoBehaviour
 					playerCell.transform.SetParent (AchievementContainer.transform);
 					playerCell.transform.localScale = new Vector3 (1, 1, 1);
 					playerCell.GetComponent<Image>().sprite = AchievementManager.Instance.getAchievementSprite(id);
+					playerCells.Add (playerCell);
 				}
 				count++;
 			}

@@ -63,14 +63,13 @@ public class GiveCardAction : PlayerAction {
 	{
 		Hashtable ht = base.SaveState ();
 		ht["CardNationId"] = card.Nation.nationId;
-		// Saves the game's current index and deck rather than the fields, so they match what
-		// Execute installed.
-		ht["DeckIndex"] = actionOrigin.game.currentCardIndex;
+		// Saves the index and deck captured when the action was created, which Execute installs.
+		ht["DeckIndex"] = deckIndex;
 		
-		int[] deckNationIds = new int[actionOrigin.game.cardsList.Count];
-		for(int i = 0; i < actionOrigin.game.cardsList.Count; i++)
+		int[] deckNationIds = new int[deck.Count];
+		for(int i = 0; i < deck.Count; i++)
 		{
-			deckNationIds[i] = actionOrigin.game.cardsList[i].Nation.nationId;
+			deckNationIds[i] = deck[i].Nation.nationId;
 		}
 		ht["CardNationIds"] = deckNationIds;
 		

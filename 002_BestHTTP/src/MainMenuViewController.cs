@@ -372,7 +372,7 @@ public class MainMenuViewController : MonoBehaviour, IFocusable
 					using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
 					{ 
 						char[] cs = new char[80];
-						reader.Read(cs, 0, cs.Length);
+						reader.ReadBlock(cs, 0, cs.Length);
 						foreach(char ch in cs)
 						{
 							html +=ch;

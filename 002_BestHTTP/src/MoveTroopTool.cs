@@ -160,11 +160,14 @@ public class MoveTroopTool : LocalPlayerTool {
     gameViewController.RegroupFromCountry.text = Localization.Instance.Localize(fromNation.localizationKey);
     gameViewController.RegroupFromCountryTroops.text = fromNation.GetComponentInChildren<TextMesh>().text;
 
-    gameViewController.RegroupToCountry.text = Localization.Instance.Localize(toNation.localizationKey);
-    gameViewController.RegroupToCountryTroops.text = toNation.GetComponentInChildren<TextMesh>().text;
+    if (toNation != null) {
+      gameViewController.RegroupToCountry.text = Localization.Instance.Localize(toNation.localizationKey);
+      gameViewController.RegroupToCountryTroops.text = toNation.GetComponentInChildren<TextMesh>().text;
+    }
 
     gameViewController.RegroupFromCountry.text = Localization.Instance.Localize(fromNation.localizationKey);
-    gameViewController.RegroupToCountry.text = Localization.Instance.Localize(toNation.localizationKey);
+    if (toNation != null)
+      gameViewController.RegroupToCountry.text = Localization.Instance.Localize(toNation.localizationKey);
     gameViewController.RegroupAvailableUnits.text = (MaxNumberOfTroopsToMove - amountOfTroopsToMove).ToString();
 
     foreach (UnityEngine.UI.Image countryImg in gameViewController.RegroupToCountryColorImgs) {

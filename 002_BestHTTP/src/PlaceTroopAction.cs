@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Places reinforcements on several nations in one action, taking each amount from the player's
-/// reinforcement pool.
+/// Places reinforcements on several nations in one action, taking each amount from the pool of a
+/// player that is not local (a local player's tool took them while they were placed).
 /// </summary>
 public class PlaceTroopAction : PlayerAction {
 
@@ -34,7 +34,8 @@ public class PlaceTroopAction : PlayerAction {
 			if(troops.TryGetValue(nation, out troopAmount))
 			{
 				nation.Troops += troopAmount; 
-				actionOrigin.Reinforcements -= troopAmount;
+				if(!GameViewController.Instance.IsPlayerLocal(actionOrigin))
+					actionOrigin.Reinforcements -= troopAmount;
 				GameObject nationObject = nation.gameObject;
 				nationObject.GetComponentInChildren<TextMesh>().text = nation.Troops.ToString();
 							

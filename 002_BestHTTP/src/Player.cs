@@ -226,7 +226,7 @@ public class Player : MonoBehaviour {
 			bool asia=false, europa=false, amnorte=false, amsur=false;
 
 
-			if(game.Players.Count == attackedByInTurn.Count -1){
+			if(attackedByInTurn.Count == game.Players.Count -1){
 				//Mandar uno
 				achievementManager.setAchievement(5, this);
 			}

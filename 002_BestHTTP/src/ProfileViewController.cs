@@ -66,12 +66,14 @@ public class ProfileViewController : MonoBehaviour {
 
 	IEnumerator downloadProfileImg(string url)
 	{
-		// This 1x1 texture is replaced by the downloaded one once the request finishes.
+		// This 1x1 texture is destroyed and replaced by the downloaded one once the request finishes.
 		Texture2D texture = new Texture2D (1, 1);
 		
 		WWW www = new WWW(url);
 		yield return www;
+		Destroy (texture);
 		texture = www.texture;
+		www.Dispose ();
 		
 		Sprite image = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		profileImg.sprite = image;

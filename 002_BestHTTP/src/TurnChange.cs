@@ -15,6 +15,7 @@ public class TurnChange : MonoBehaviour {
 		AudioManager.instance.PlaySfx("snd_jugar");
 		if (showAndCloseCoroutine != null) {
 			Debug.Log ("ERROR!!!!");
+			StopCoroutine (showAndCloseCoroutine);
 		}
 		showAndCloseCoroutine = StartCoroutine (ShowAndClose(player));
 	}

@@ -34,6 +34,9 @@ namespace UnityEngine
 
 		public bool isDone { get { return m_Done; } }
 
+		/// <summary>Lets the fetched data go.</summary>
+		public void Dispose() { m_Bytes = new byte[0]; }
+
 		public string error { get { return m_Done ? m_Error : null; } }
 
 		public string text { get { return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
