@@ -62,7 +62,11 @@ namespace Tests
 			{
 				StartMatch(a, b);
 				PlayReinforcementRounds(a, b);
-				Assert.Equal(Render(a.Map()), Render(b.Map()));
+				// Round 2 may open with a bot's turn: b's board is compared once the relay has caught up.
+				string board = Render(a.Map());
+				for (int i = 0; i < 20 && Render(b.Map()) != board; i++)
+					board = Render(a.Map());
+				Assert.Equal(board, Render(b.Map()));
 				// The bot, run by a's host, placed its 5 + 3 reinforcements, and b's host was told.
 				int placed = 0;
 				foreach (string line in b.Output.Split('\n'))
@@ -321,6 +325,7 @@ namespace Tests
 					try { client = ads.AcceptTcpClient(); }
 					catch (Exception) { return; }
 					using (client)
+					try
 					{
 						StreamReader reader = new StreamReader(client.GetStream());
 						string target = reader.ReadLine().Split(' ')[1];
@@ -337,10 +342,13 @@ namespace Tests
 							body = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 2, 128, 0, 0, 1, 224, 8, 6, 0, 0, 0 };
 						else if (target.Contains("GetRedirect"))
 							body = Encoding.UTF8.GetBytes("{\"ServerResponse\":{\"redirectUrl\":\"http://127.0.0.1:" + port + "/more-games\"}}");
-						byte[] head = Encoding.ASCII.GetBytes((body == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") + "\r\nContent-Length: " + (body ?? new byte[0]).Length + "\r\nConnection: close\r\n\r\n");
+						string status = body == null ? "404 Not Found" : "200 OK";
+						body = body ?? new byte[0];
+						byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
 						client.GetStream().Write(head, 0, head.Length);
-						client.GetStream().Write(body ?? new byte[0], 0, (body ?? new byte[0]).Length);
+						client.GetStream().Write(body, 0, body.Length);
 					}
+					catch (Exception) { }
 				}
 			}) { IsBackground = true }.Start();
 
