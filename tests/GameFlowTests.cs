@@ -369,6 +369,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnEffectAddedAfterAnotherHasEndedLeavesTheLiveOnesToEnd()
+		{
+			UnityEngine.UI.Image[] fading = new UnityEngine.UI.Image[3];
+			using (Harness h = new Harness())
+			{
+				WriteSave(h, AnaAttacks(30));
+				// Two fades, the first the shorter; the frame after it ends, a third is added.
+				WhenMatchIsUp(g => {
+					for (int i = 0; i < fading.Length; i++)
+						fading[i] = new GameObject("Fading" + i).AddComponent<UnityEngine.UI.Image>();
+					EffectManager.instance.AddEffect(new FadeEffect(0, 0.1f, fading[0],
+						() => Host.Post(() => EffectManager.instance.AddEffect(new FadeEffect(0, 0.5f, fading[2])))));
+					EffectManager.instance.AddEffect(new FadeEffect(0, 0.5f, fading[1]));
+				});
+				h.Run("Menu", "click MainMenuViewController.PlayOffline", "wait 1.5");
+			}
+			foreach (UnityEngine.UI.Image image in fading)
+				Assert.Equal(0f, image.color.a);
+		}
+
+		[Fact]
 		public void TurnsFollowTheSeatsAndEachRoundStartsOneSeatLaterSkippingLosers()
 		{
 			foreach (bool seat1Lost in new[] { false, true })

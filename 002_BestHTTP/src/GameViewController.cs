@@ -1599,7 +1599,7 @@ public class GameViewController : MonoBehaviour {
 		colorCircleConquistedBanner.color = currentPlayerAddTroopImages[0].color;
 		textConquistedCountryBanner.color = currentPlayerAddTroopImages[0].color;
 		textConquistedCountryBanner.text = AttackToCountry.text;
-		textConquistedCountryBanner.text = ToContinent;
+		textConquistedCountryBanner.text += ", " + ToContinent;
 		imageConquistedCountryBanner.SetActive(true);
 		widthBanner = imageConquistedCountryBanner.GetComponent<RectTransform>().sizeDelta.x;
 		imageConquistedCountryBanner.GetComponent<RectTransform>().sizeDelta = new Vector2(0, imageConquistedCountryBanner.GetComponent<RectTransform>().sizeDelta.y);

@@ -179,7 +179,7 @@ public class JDSManager : IJDSManager
 		ProfileViewController.Instance.getUrlImageCallback(AVATAR_URL + Convert.ToHexString(hash).ToLowerInvariant() + "?d=identicon");
 	}
 
-	private void ShowMessage(string title, string message)
+	public void ShowMessage(string title, string message)
 	{
 		LoginMethodViewController login = LoginMethodViewController.Instance;
 		login.mmvc.spinner.SetActive(false);

@@ -248,10 +248,7 @@ public class LoginMethodViewController : MonoBehaviour {
 		if (user == null) { 
 			
 			Debug.Log ("Error while fetching roles and expiration date: "+message);
-			mmvc.spinner.SetActive (false);
-			errorPanel.SetActive (true);
-			errorPanelTitle.text = "Error";
-			errorText.text = message;
+			mg.ShowMessage ("Error", message);
 			return;
 		}  		
 		
