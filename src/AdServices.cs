@@ -121,8 +121,8 @@ public class AdServices : MonoBehaviour
 
 		if(www.isDone)
 		{
-			SimpleJSONTalraZo.JSONNode N = SimpleJSONTalraZo.JSONNode.Parse(www.text);
-			SimpleJSONTalraZo.JSONNode response = N["ServerResponse"];
+			SimpleJSON.JSONNode N = SimpleJSON.JSONNode.Parse(www.text);
+			SimpleJSON.JSONNode response = N["ServerResponse"];
 			bool needToUpdate = response["result"].AsBool;
 
 			_hasToUpdate = needToUpdate;
@@ -165,8 +165,8 @@ public class AdServices : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 
-		SimpleJSONTalraZo.JSONNode N = SimpleJSONTalraZo.JSONNode.Parse(www.text);
-		SimpleJSONTalraZo.JSONNode response = N["ServerResponse"];
+		SimpleJSON.JSONNode N = SimpleJSON.JSONNode.Parse(www.text);
+		SimpleJSON.JSONNode response = N["ServerResponse"];
 		string redirectURL = (string)response["redirectUrl"];
 
 		PlayerPrefs.SetString("redirectUrl", redirectURL);

@@ -1,10 +1,10 @@
-// Stand-in for SimpleJSON (SimpleJSONTalraZo.JSONNode): only the members the game calls, over the
+// Stand-in for SimpleJSON (SimpleJSON.JSONNode): only the members the game calls, over the
 // Facebook.MiniJSON stand-in.
 using System;
 using System.Collections;
 using System.Globalization;
 
-namespace SimpleJSONTalraZo
+namespace SimpleJSON
 {
 	/// <summary>
 	/// One value of a parsed JSON text. A missing key, or text that is not JSON, gives an empty node
