@@ -620,7 +620,7 @@ namespace Tests
 
 		static List<int> Connections(int nationId)
 		{
-			System.Collections.Hashtable data = MiniJsonExtensions.hashtableFromJson(File.ReadAllText(Path.Combine(ServerProcess.Repo(), "002_BestHTTP/src/Resources/MapData.json")));
+			System.Collections.Hashtable data = MiniJsonExtensions.hashtableFromJson(File.ReadAllText(Path.Combine(ServerProcess.Repo(), "src/Resources/MapData.json")));
 			List<int> ids = new List<int>();
 			foreach (System.Collections.Hashtable nation in (System.Collections.ArrayList)data["nations"])
 			{
