@@ -755,7 +755,7 @@ public class AudioManager : MonoBehaviour
 
     private static AudioManager _instance; //Local variable for instance
     private int previousLoadedScene; //local variable for previous loaded scene
-    private bool _muted = false; // Local boolean to know if the AudioManager is muted
+    private bool _muted = DEFAULT_MUTE_STATE; // Local boolean to know if the AudioManager is muted
     private bool _sfxIsMuted = false; // Local boolean to know if the SFXs is muted
     private bool _bgmIsMuted = false; // Local boolean to know if the BGMs is muted
 
@@ -764,9 +764,9 @@ public class AudioManager : MonoBehaviour
     /// limit them.
     /// </summary>
     [Range(0, 1)]
-    private float _volume = 1; // Local float for the audio's volume
+    private float _volume = DEFAULT_VOLUME; // Local float for the audio's volume
     [Range(-3, 3)]
-    private float _pitch = 1; // Local float for the audio's pitch
+    private float _pitch = DEFAULT_PITCH; // Local float for the audio's pitch
 
     /**List of sfx*/
     public List<Audio> sfxList = new List<Audio>();

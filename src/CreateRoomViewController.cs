@@ -182,7 +182,7 @@ public class CreateRoomViewController : MonoBehaviour
         {
             slots[i] = new System.Collections.Hashtable
             {
-                { "SlotState", 0 }, // 0 available
+                { "SlotState", (int)SlotState.OPEN },
             };
         }
 

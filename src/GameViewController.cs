@@ -1167,7 +1167,7 @@ public class GameViewController : MonoBehaviour {
 
 				// If in initial config rounds, inmediately end turn
 
-				if (game.RoundNumber < 2) {
+				if (game.RoundNumber < (int)RoundType.FIRST_ATTACK_ROUND) {
 
 					EndTurnAction endTurnAction = ActionFactory.Instance.CreateEndTurnAction(activePlayer);
 					activePlayer.AddActionToQueue(endTurnAction);

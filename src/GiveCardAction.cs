@@ -45,9 +45,8 @@ public class GiveCardAction : PlayerAction {
 		if(card.Nation.Owner == actionOrigin)
 		{
 			Glow.CreateGlowFor(card.Nation, true);
-			card.Nation.troops += 3;
-			GameObject nation = card.Nation.gameObject;
-			nation.GetComponentInChildren<TextMesh>().text = card.Nation.troops.ToString();
+			card.Nation.troops += SingleNationReinforcement.TROOPS;
+			card.Nation.gameObject.GetComponentInChildren<TextMesh>().text = card.Nation.troops.ToString();
 			card.AlreadyUsed = true;
 
 			//Achievement

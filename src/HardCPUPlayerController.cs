@@ -68,7 +68,7 @@ public class HardCPUPlayerController : CPUPlayerController {
 		}
 
 		PlayerPhase nextPhase;
-		if(game.RoundNumber < 2){
+		if(game.RoundNumber < (int)RoundType.FIRST_ATTACK_ROUND){
 			nextPhase = PlayerPhase.END_TURN;
 		}else if(player.GetOwnedContinents().Count > 0){
 			nextPhase = PlayerPhase.CONTINENT_REINFORCEMENTS;

@@ -14,7 +14,7 @@ public class LobbyRoom : MonoBehaviour {
 
 	public void UpdateMatchState(Hashtable data){
 
-		GameTypeDescription.text = int.Parse(data["GameType"].ToString()) == 1 ? Localization.Instance.Localize("SecObj") : Localization.Instance.Localize("GlobalDom");
+		GameTypeDescription.text = int.Parse(data["GameType"].ToString()) == (int)GameType.OBJECTIVE_GAME_TYPE ? Localization.Instance.Localize("SecObj") : Localization.Instance.Localize("GlobalDom");
 		RoomNumberText.text = data ["RoomId"].ToString().Replace("matchLobby_", string.Empty);
 		ArrayList slots = data ["Slots"] as ArrayList;
 
@@ -23,12 +23,12 @@ public class LobbyRoom : MonoBehaviour {
 		foreach (Hashtable h in slots) {
 			int slotState = int.Parse (h ["SlotState"].ToString());
 
-			switch (slotState) {
-			case 0: // Open fot this match
+			switch ((SlotState)slotState) {
+			case SlotState.OPEN: // Open fot this match
 				participants[posInSlots].unsetPlayerLocal();
 				participants[posInSlots].setOpen();
 				break;
-			case 1: // taken by person
+			case SlotState.HUMAN: // taken by person
 				string participantUsername = h["Username"].ToString();
 				if(participantUsername == PlayerPrefs.GetString("PlayerName")){
 					participants[posInSlots].setPlayerLocal();
@@ -39,12 +39,12 @@ public class LobbyRoom : MonoBehaviour {
 				countOfTakenSlots++;
 				participants[posInSlots].setHuman(participantUsername);
 				break;
-			case 2: // taken by CPU
+			case SlotState.CPU: // taken by CPU
 				participants[posInSlots].setCPU();
 				participants[posInSlots].unsetPlayerLocal();
 				countOfTakenSlots++;
 				break;
-			case 3: // closed for this match
+			case SlotState.CLOSED: // closed for this match
 				participants[posInSlots].unsetPlayerLocal();
 				participants[posInSlots].setClosed();
 				break;
@@ -57,7 +57,7 @@ public class LobbyRoom : MonoBehaviour {
 			posInSlots++;
 		}
 
-		int minPlayersCount = (int.Parse (data ["GameType"].ToString()) == 1) ? 4 : 2;
+		int minPlayersCount = (int.Parse (data ["GameType"].ToString()) == (int)GameType.OBJECTIVE_GAME_TYPE) ? 4 : 2;
 
 		if (countOfTakenSlots >= minPlayersCount) {
 			CreateRoomViewController.Instance.beginButton.interactable = true;

@@ -83,11 +83,11 @@ public class OfflineGameOptionsViewController : MonoBehaviour {
 				
 				if(cell.human)
 				{
-					playerTypes.Add(0);
+					playerTypes.Add((int)PlayerType.HUMAN_PLAYER_TYPE);
 				}
 				else
 				{
-					playerTypes.Add(1);
+					playerTypes.Add((int)PlayerType.CPU_PLAYER_TYPE);
 				}
 				
 				playerColors.Add(cell.position);

@@ -132,10 +132,10 @@ public class OnlineGameOptionsViewController : MonoBehaviour {
 
 			// The slot index sent to the server is this slot's position in the room's Slots array.
 			int i = 0;
-			foreach (Hashtable slotState in slots) {
+			foreach (Hashtable slot in slots) {
 				
-				int s = int.Parse (slotState ["SlotState"].ToString());
-				if (s == 0) {
+				int s = int.Parse (slot ["SlotState"].ToString());
+				if (s == (int)SlotState.OPEN) {
 					//Open slot
 					Online.Send (new Hashtable () {
 						{
@@ -199,7 +199,7 @@ public class OnlineGameOptionsViewController : MonoBehaviour {
 			},
 			{
 				"GameType",
-				1
+				(int)GameType.OBJECTIVE_GAME_TYPE
 			},{
 				"Slots", slotsHt
 			},
@@ -348,10 +348,10 @@ public class OnlineGameOptionsViewController : MonoBehaviour {
 				ArrayList slots = matchState["Slots"] as ArrayList;
 				// Slot 0 is the creator's slot; if it reads open, the creator disconnected and the
 				// match is gone.
-				Hashtable slotState = slots[0] as Hashtable;
-				int s = int.Parse(slotState["SlotState"].ToString());
+				Hashtable slot = slots[0] as Hashtable;
+				int s = int.Parse(slot["SlotState"].ToString());
 
-				if(s==0){
+				if(s==(int)SlotState.OPEN){
 					//Disconnected while creating match
 					Online.Send (new Hashtable () {
 						{

@@ -165,12 +165,12 @@ public class PlaceTroopTool : LocalPlayerTool {
     List<Continent> ownedContinents = localPlayer.GetOwnedContinents();
     // Ok is offered only once every reinforcement is placed, a continent is owned, and the round
     // number is at least 2.
-    if (localPlayer.Reinforcements == 0 && ownedContinents.Count > 0 && Game.Instance.RoundNumber >= 2)
+    if (localPlayer.Reinforcements == 0 && ownedContinents.Count > 0 && Game.Instance.RoundNumber >= (int)RoundType.FIRST_ATTACK_ROUND)
       gameViewController.okButton.SetActive (true);
     else
       gameViewController.okButton.SetActive (false);
     //  formato de "cumplo objetivo" cuando el player acabó de poner mis troops y no me quedan refuerzos
-    if (localPlayer.Reinforcements == 0 && (ownedContinents.Count == 0 || Game.Instance.RoundNumber < 2)) {
+    if (localPlayer.Reinforcements == 0 && (ownedContinents.Count == 0 || Game.Instance.RoundNumber < (int)RoundType.FIRST_ATTACK_ROUND)) {
       gameViewController.StatusButton.gameObject.SetActive (true);
     } else {
       gameViewController.StatusButton.gameObject.SetActive (false);

@@ -51,12 +51,12 @@ public class SingleCardViewController : MonoBehaviour {
 		NationName.text = Localization.Instance.Localize(card.Nation.localizationKey).ToUpper();
 
 		if (card.Nation.Owner == p) {
-			info.text = string.Format(Localization.Instance.Localize("TroopsWillBeAddedToNation"), 3, Localization.Instance.Localize(card.Nation.localizationKey));
+			info.text = string.Format(Localization.Instance.Localize("TroopsWillBeAddedToNation"), SingleNationReinforcement.TROOPS, Localization.Instance.Localize(card.Nation.localizationKey));
 			nation = card.Nation;
 			armiesGiven = true;
 
 		} else {
-			info.text = string.Format(Localization.Instance.Localize("YouDontHaveThisNation"), 3);
+			info.text = string.Format(Localization.Instance.Localize("YouDontHaveThisNation"), SingleNationReinforcement.TROOPS);
 
 		}
 
