@@ -330,9 +330,8 @@ public class AudioManager : MonoBehaviour
     {
         foreach (Audio clip in list)
         {
-            var gameObjectName = prefix + clip.name;
-            var gameObject = new GameObject(gameObjectName);
-            var source = gameObject.AddComponent<AudioSource>();
+            var sourceObject = new GameObject(prefix + clip.name);
+            var source = sourceObject.AddComponent<AudioSource>();
             source.clip = clip.clip;
             var options = clip.audioOptions;
             source.volume = options.volume;
@@ -342,9 +341,9 @@ public class AudioManager : MonoBehaviour
             source.priority = options.priority;
             dictionary.Add(clip.name, source);
             // Parenting under the manager lets the source survive scene loads with it.
-            gameObject.transform.SetParent(transform);
+            sourceObject.transform.SetParent(transform);
             // Starts disabled, so that only audio listed for the current scene gets enabled later.
-            gameObject.SetActive(false);
+            sourceObject.SetActive(false);
         }
     }
 

@@ -471,7 +471,7 @@ public class CPUPlayerController : MonoBehaviour {
 		if(count > 0){
 			// Three times the average troops of enemy neighbours. Example: 4 and 2 give 6 × 3 / 2
 			// = 9.
-			return (int) (totalTroops * 3 / count);
+			return totalTroops * 3 / count;
 		}
 		
 		return 0;

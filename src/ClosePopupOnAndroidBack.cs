@@ -7,7 +7,7 @@ public class ClosePopupOnAndroidBack : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		backgroundButton = (Button)GetComponent<Button>();		
+		backgroundButton = GetComponent<Button>();		
 	}
 	
 	// Update is called once per frame

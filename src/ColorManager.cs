@@ -65,9 +65,7 @@ public class ColorManager : MonoBehaviour {
 		// Channels become bytes and alpha is dropped: id 2 (0.33, 0.4, 0.8) gives 84, 102, 204, so
 		// "#5466CC".
 		Color32 aux = (Color32) getColor(colorId);
-		string hexColor = "#" + aux.r.ToString("X2") + aux.g.ToString("X2") + aux.b.ToString("X2");
-
-		return hexColor;
+		return "#" + aux.r.ToString("X2") + aux.g.ToString("X2") + aux.b.ToString("X2");
 	} 
 
 	public static string getName(int colorId){

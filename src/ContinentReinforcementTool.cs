@@ -173,7 +173,7 @@ public class ContinentReinforcementTool : LocalPlayerTool
 
         if (selectedNationGlow != null)
         {
-            GameObject.Destroy(selectedNationGlow.gameObject);
+            GameObject.Destroy(selectedNationGlow);
         }
 		RemoveEffects();
 		gameViewController.incorporacion.SetActive(false);

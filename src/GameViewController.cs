@@ -170,8 +170,7 @@ public class GameViewController : MonoBehaviour {
 		online = Data.Instance.online;
 		bool savedGame = Data.Instance.savedGame;
 
-		GameObject gameObject = GameObject.Find("Game");
-		game = gameObject.GetComponent<Game>();
+		game = GameObject.Find("Game").GetComponent<Game>();
 		game.OnGameDidFinishEvent += HandleGameOnGameDidFinishEvent;
 
 		messages = new Dictionary<string, List<string>>(6);
@@ -1021,7 +1020,7 @@ public class GameViewController : MonoBehaviour {
 		Player activePlayer = game.GetActivePlayer();
 		if (!IsPlayerLocal(activePlayer))
 			return;
-		if ((int)activePlayer.playerType != (int)PlayerType.HUMAN_PLAYER_TYPE)
+		if (activePlayer.playerType != PlayerType.HUMAN_PLAYER_TYPE)
 			return;
 		
 		int totalNumberOfCards = activePlayer.Cards.Count;
@@ -1560,8 +1559,7 @@ public class GameViewController : MonoBehaviour {
 		Hashtable gameHt = new Hashtable ();
 		game.SaveState (gameHt);
 		
-		string json = MiniJsonExtensions.toJson (gameHt);
-		SaveContents (json);
+		SaveContents (MiniJsonExtensions.toJson (gameHt));
 	}
 
 	void SaveContents(string text){

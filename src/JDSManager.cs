@@ -61,8 +61,7 @@ public class JDSManager : IJDSManager
 	public void resetPassword(string email)
 	{
 		service.ResetPassword(email, delegate(string message, string error) {
-			LoginMethodViewController login = LoginMethodViewController.Instance;
-			login.resetPasswordPanel.SetActive(false);
+			LoginMethodViewController.Instance.resetPasswordPanel.SetActive(false);
 			ShowMessage(error == null ? "Reset password" : "Error", error ?? message);
 		});
 	}

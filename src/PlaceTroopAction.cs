@@ -36,8 +36,7 @@ public class PlaceTroopAction : PlayerAction {
 				nation.Troops += troopAmount; 
 				if(!GameViewController.Instance.IsPlayerLocal(actionOrigin))
 					actionOrigin.Reinforcements -= troopAmount;
-				GameObject nationObject = nation.gameObject;
-				nationObject.GetComponentInChildren<TextMesh>().text = nation.Troops.ToString();
+				nation.gameObject.GetComponentInChildren<TextMesh>().text = nation.Troops.ToString();
 							
 				if(showGlow){
 					Glow.CreateGlowFor( nation, true );

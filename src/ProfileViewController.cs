@@ -75,8 +75,7 @@ public class ProfileViewController : MonoBehaviour {
 		texture = www.texture;
 		www.Dispose ();
 		
-		Sprite image = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-		profileImg.sprite = image;
+		profileImg.sprite = Sprite.Create(texture,new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		profileImg.color = Color.white;
 	}
 

@@ -28,8 +28,7 @@ public class SingleNationReinforcement : PlayerAction {
 		// Sets troops directly, not through Troops, and refreshes the label by hand.
 		Glow.CreateGlowFor( card.Nation, true );
 		card.Nation.troops += TROOPS;
-        GameObject nation = card.Nation.gameObject;
-		nation.GetComponentInChildren<TextMesh>().text = card.Nation.troops.ToString();
+		card.Nation.gameObject.GetComponentInChildren<TextMesh>().text = card.Nation.troops.ToString();
 		// Marks the card used so TryUseSingleCards and GiveCardAction skip it later.
 		card.AlreadyUsed = true;
 		actionOrigin.points ++;
