@@ -22,18 +22,18 @@ public class AchievementIcon : MonoBehaviour
     }
     public void ChangeCurrentAchievement()
     {
-        string currentGameEvent;
+        string screen;
         
         if (Data.Instance.online)
         {
-            currentGameEvent = DesignEventsSender.instance.IN_GAME_ONLINE_MAP_SCREEN;
+            screen = DesignEventsSender.instance.IN_GAME_ONLINE_MAP_SCREEN;
         }
         else
         {
-            currentGameEvent = DesignEventsSender.instance.IN_GAME_LOCAL_MAP_SCREEN;
+            screen = DesignEventsSender.instance.IN_GAME_LOCAL_MAP_SCREEN;
         }
             
-        DesignEventsSender.instance.SendDesignEvent(currentGameEvent, DesignEventsSender.instance.ACHIEVEMENTS_UNLOCKED_POPUP, achievementName.ToLower() + "_achievement_button", 0);
+        DesignEventsSender.instance.SendDesignEvent(screen, DesignEventsSender.instance.ACHIEVEMENTS_UNLOCKED_POPUP, achievementName.ToLower() + "_achievement_button", 0);
         
         ProfileViewController.Instance.showAchievement(gameObject, achievementName, description, gameObject.GetComponent<Image>().sprite);
 

@@ -216,10 +216,10 @@ public class FortifyTroopTool : LocalPlayerTool {
         foreach (moveNode m in moveList)
         {
             // Each action goes to the active player, which in this tool is the local player.
-            Player result = Game.Instance.GetActivePlayer();
+            Player activePlayer = Game.Instance.GetActivePlayer();
 
-            MoveTroopAction action = ActionFactory.Instance.CreateMoveTroopAction(result, m.from, m.to, m.troops);
-            result.AddActionToQueue(action);
+            MoveTroopAction action = ActionFactory.Instance.CreateMoveTroopAction(activePlayer, m.from, m.to, m.troops);
+            activePlayer.AddActionToQueue(action);
 
             if (gameViewController.OnlineGame)
             {

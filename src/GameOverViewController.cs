@@ -84,11 +84,11 @@ public class GameOverViewController : MonoBehaviour
 			int count = 0;
 			foreach (int id in player.achievementsThisGame) {
 				if (count < 3) {
-					GameObject playerCell = (GameObject)Instantiate (AchievementImagePrefab);
-					playerCell.transform.SetParent (AchievementContainer.transform);
-					playerCell.transform.localScale = new Vector3 (1, 1, 1);
-					playerCell.GetComponent<Image>().sprite = AchievementManager.Instance.getAchievementSprite(id);
-					playerCells.Add (playerCell);
+					GameObject achievementIcon = (GameObject)Instantiate (AchievementImagePrefab);
+					achievementIcon.transform.SetParent (AchievementContainer.transform);
+					achievementIcon.transform.localScale = new Vector3 (1, 1, 1);
+					achievementIcon.GetComponent<Image>().sprite = AchievementManager.Instance.getAchievementSprite(id);
+					playerCells.Add (achievementIcon);
 				}
 				count++;
 			}

@@ -441,11 +441,11 @@ public class OnlineGameOptionsViewController : MonoBehaviour {
 			}
 		}	
 		//Remove old rooms
-		foreach(LobbyRoom existingRoom2 in roomsContainer.GetComponentsInChildren<LobbyRoom>()){
-			if(!existingRoom2.alreadyChecked){
-				Destroy(existingRoom2.gameObject);
+		foreach(LobbyRoom existingRoom in roomsContainer.GetComponentsInChildren<LobbyRoom>()){
+			if(!existingRoom.alreadyChecked){
+				Destroy(existingRoom.gameObject);
 			}else{
-				existingRoom2.alreadyChecked = false;
+				existingRoom.alreadyChecked = false;
 			}
 		}
 	}

@@ -47,11 +47,11 @@ public class ProfileViewController : MonoBehaviour {
 		// Builds a fixed grid of 30 icons, numbered 0 to 29, before achievements are requested so
 		// the results have icons to fill.
 		for (int i = 0; i<30; ++i) {
-			GameObject achievemetnIcon = Instantiate(achievementIconPrefab) as GameObject;
-			AchievementIcon ai = achievemetnIcon.GetComponent<AchievementIcon>();
+			GameObject achievementIcon = Instantiate(achievementIconPrefab) as GameObject;
+			AchievementIcon ai = achievementIcon.GetComponent<AchievementIcon>();
 			ai.Init(i);
-			achievemetnIcon.transform.SetParent(grid.transform);
-			achievemetnIcon.transform.localScale = new Vector3(1f, 1f, 1f);
+			achievementIcon.transform.SetParent(grid.transform);
+			achievementIcon.transform.localScale = new Vector3(1f, 1f, 1f);
 		}
 
 		jDSManager.getAchievemens ();

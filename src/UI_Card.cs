@@ -64,15 +64,15 @@ public class UI_Card : MonoBehaviour {
 	public void OnClick(){
 		time = 0;
 
-		string id;
+		string screen;
 		if(Data.Instance.online){
-			id = DesignEventsSender.instance.IN_GAME_ONLINE_MAP_SCREEN;
+			screen = DesignEventsSender.instance.IN_GAME_ONLINE_MAP_SCREEN;
 			
 		}
 		else{
-			id = DesignEventsSender.instance.IN_GAME_LOCAL_MAP_SCREEN;
+			screen = DesignEventsSender.instance.IN_GAME_LOCAL_MAP_SCREEN;
 		}
-		DesignEventsSender.instance.SendDesignEvent(id, DesignEventsSender.instance.CARDS_POPUP, countryName.text.ToLower()+"_card_button", System.Convert.ToSingle(selected));
+		DesignEventsSender.instance.SendDesignEvent(screen, DesignEventsSender.instance.CARDS_POPUP, countryName.text.ToLower()+"_card_button", System.Convert.ToSingle(selected));
 
 		if (selected) {
 			cvg.cardDeselected (this);

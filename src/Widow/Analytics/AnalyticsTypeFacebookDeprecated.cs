@@ -225,10 +225,10 @@ namespace Widow.Analytics
 			if(!ab.assert(DataType.ItemName, DataType.ItemID, DataType.Currency, DataType.ItemAmount))
 				return;
 			
-			float num = 0;
-			// If the amount does not parse as a float, num stays 0 and the purchase is logged with
+			float amount = 0;
+			// If the amount does not parse as a float, it stays 0 and the purchase is logged with
 			// value 0.
-			float.TryParse(ab[DataType.ItemAmount].ToString(), out num);
+			float.TryParse(ab[DataType.ItemAmount].ToString(), out amount);
 			
 			Dictionary<string, object> parameters = new Dictionary<string, object>();
 			parameters["fb_content_type"] = ab[DataType.ItemName];
@@ -238,7 +238,7 @@ namespace Widow.Analytics
 
 			// The currency text is passed as the purchase's currency and also repeated in the
 			// parameters.
-			FB.AppEvents.LogPurchase(num, ab[DataType.Currency].ToString(), parameters);
+			FB.AppEvents.LogPurchase(amount, ab[DataType.Currency].ToString(), parameters);
 		}
 		
 		public override void PurchaseFail (AnalyticsBuilder ab)
