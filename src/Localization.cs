@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 using UnityEngine.SocialPlatforms;
 
@@ -10,7 +9,6 @@ public class Localization : MonoBehaviour
     public string languagePrefix;
     private static Localization instance;
     Hashtable dictionnary;
-    private static Dictionary<string, int> ls;
 
     public static Localization Instance
     {

@@ -9,7 +9,6 @@ public class PublicityController : MonoBehaviour {
 	
 	public const string HEYZAP_PUBLISHER_ID = "YOUR_HEYZAP_PUBLISHER_ID";
 	private static PublicityController instance;
-	private static Heyzap.HZInterstitialAd.AdDisplayListener ll;
 
 	/// <summary>
 	/// When an interstitial fails to show, a video ad is shown instead.

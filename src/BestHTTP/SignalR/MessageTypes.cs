@@ -11,10 +11,6 @@ namespace BestHTTP.SignalR
         /// No message, keep alive
         /// </summary>
         KeepAlive,
-
-        /// <summary>
-        /// KeepAlive is 0, so a default message type reads as keep-alive.
-        /// </summary>
         Data,
         Multiple,
         Result,
