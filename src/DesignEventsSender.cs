@@ -409,19 +409,19 @@ public class DesignEventsSender : MonoBehaviour
 
 		int screen = int.Parse(aux[0]);
 		int popUp = int.Parse(aux[1]);
-		int objective = int.Parse(aux[2]);
+		int button = int.Parse(aux[2]);
 
 		// Lookups go through the singleton's lists rather than this object's, so a call on a
 		// duplicate still resolves through the lists that Start filled.
-		AnalyticsManager.instance.SendDesignEvents(instance.screens[screen], instance.popUps[popUp], instance.buttons[objective], 0);
+		AnalyticsManager.instance.SendDesignEvents(instance.screens[screen], instance.popUps[popUp], instance.buttons[button], 0);
 	}
 
 	/// <summary>
 	/// Sends the names as given, with no check against the lists.
 	/// </summary>
-	public void SendDesignEvent(string screen, string popUp, string objective, float value = 0)
+	public void SendDesignEvent(string screen, string popUp, string button, float value = 0)
 	{
-		AnalyticsManager.instance.SendDesignEvents(screen, popUp, objective, value);
+		AnalyticsManager.instance.SendDesignEvents(screen, popUp, button, value);
 	}
 
 	/// <summary>
@@ -439,7 +439,7 @@ public class DesignEventsSender : MonoBehaviour
 		}
 		
 		int popUp = int.Parse(aux[0]);
-		int objective = int.Parse(aux[1]);
+		int button = int.Parse(aux[1]);
 
 		string screen;
 		if (Data.Instance.online) {
@@ -448,6 +448,6 @@ public class DesignEventsSender : MonoBehaviour
 			screen = instance.IN_GAME_LOCAL_MAP_SCREEN;
 		}
 		
-		AnalyticsManager.instance.SendDesignEvents(screen, instance.popUps[popUp], instance.buttons[objective], 0);
+		AnalyticsManager.instance.SendDesignEvents(screen, instance.popUps[popUp], instance.buttons[button], 0);
 	}
 }
